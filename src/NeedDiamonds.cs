@@ -1,0 +1,7 @@
+using UnityEngine;
+
+/// <summary>
+/// Uses the PopupUI show and hide behaviour unchanged.
+/// </summary>
+public class NeedDiamonds : PopupUI {
+}
