@@ -60,7 +60,7 @@ public class FreeVideo : PopupUI
         foreach (var it in RemoteFilesData.instance.songList.Values)
         {
             SONGTYPE songType = Configuration.GetSongType(it.path, it.type);
-            if (songType == SONGTYPE.LOCKED)
+            if (songType == SONGTYPE.LOCK)
             {
                 AddButton(FREEVIDEO_TYPE.SONG, musicSprite, it.path, 0);
             }

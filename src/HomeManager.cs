@@ -52,6 +52,10 @@ public class HomeManager : MonoBehaviour {
 		instance = this;
 	}
 
+	void Start(){
+		ShowHome ();
+	}
+
 	public void ShowHome_Click(){
 		if (onTransition)
 			return;

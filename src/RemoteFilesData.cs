@@ -2,7 +2,6 @@ using System;
 using System.IO;
 using System.Net;
 using UnityEngine;
-using UnityEngine.Networking;
 using System.Collections;
 using System.Collections.Generic;
 

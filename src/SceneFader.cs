@@ -3,7 +3,6 @@ using UnityEngine.SceneManagement;
 using System.Collections;
 using System;
 using UnityEngine.UI;
-using UnityEngine.Networking;
 
 public class SceneFader : MonoBehaviour {
 
