@@ -35,16 +35,28 @@ public abstract class World : IDisposable
 
     /// <summary>Steers under each coming tile, the way a player watching the screen would: the
     /// finger, held since the run started, is dragged to put the ball over the next tile.</summary>
-    protected static void Steer(float seconds)
+    protected static void Steer(float seconds, float offset = 0)
     {
         for (int i = 0; i < seconds * 60 && GameController.controller.game; i++)
         {
-            var next = Engine.FindAll<BoxCollider>().Where(c => c.CompareTag("Block") && c.transform.position.z > Ball.b.transform.position.z + 0.5f)
+            var next = Engine.FindAll<BoxCollider>().Where(c => c.CompareTag("Block") && c.transform.position.z > Ball.b.transform.position.z - 0.3f)
                 .OrderBy(c => c.transform.position.z).FirstOrDefault();
-            if (next != null) Host.Drag(540 + next.transform.position.x * UnityEngine.Screen.width / RemoteVariables.FingerSpeed);
+            if (next != null) Host.Drag(540 + (next.transform.position.x + offset) * UnityEngine.Screen.width / RemoteVariables.FingerSpeed);
             Wait(1 / 60f);
         }
     }
+
+    /// <summary>Drags the ball far off the tiles and waits for the fall to end the run.</summary>
+    protected static void Fall()
+    {
+        Host.Drag(1080);
+        for (int i = 0; i < 120 && GameController.controller.game; i++) Wait(1 / 60f);
+        Host.Release();
+        Wait(1 / 60f);
+    }
+
+    protected static float TileWidth() =>
+        Engine.FindAll<BoxCollider>().Where(c => c.CompareTag("Block")).Min(c => c.transform.lossyScale.x);
 
     public void Dispose()
     {
