@@ -1,5 +1,4 @@
 using System.Collections;
-using System.IO;
 using UnityEngine;
 
 /// <summary>
@@ -67,15 +66,23 @@ public class GroundMusic : MonoBehaviour
         }
     }
 
+    /// <summary>
+    /// A song on the device, or bundled and copied first, plays from its local copy; any other
+    /// streams from the song server.
+    /// </summary>
     IEnumerator Preview(string songID)
     {
-        string path = RemoteFilesData.LocalPath(songID);
-        if (!File.Exists(path))
+        string path = RemoteFilesData.RemotePath(songID);
+        float startLoadTime = Time.time;
+        if (!RemoteFilesData.instance.IsNewData(songID))
         {
-            path = RemoteFilesData.RemotePath(songID);
+            while (!RemoteFilesData.instance.loadedCurrentPath && Time.time - startLoadTime <= loadTime)
+            {
+                yield return null;
+            }
+            path = RemoteFilesData.LocalPath(songID);
         }
         SuperpoweredSDK.instance.LoadMusic(path, false, false);
-        float startLoadTime = Time.time;
         while (!SuperpoweredSDK.instance.IsReady())
         {
             if (Time.time - startLoadTime > loadTime)

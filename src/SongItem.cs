@@ -125,7 +125,7 @@ public class SongItem : MonoBehaviour {
 			diskAnim.Play ();
 			diskAnim.transform.parent.Find ("Pause").gameObject.SetActive (true);
 			diskAnim.transform.parent.Find ("Play").gameObject.SetActive (false);
-			if (diskAnimPlaying != null) {
+			if (diskAnimPlaying != null && diskAnimPlaying != diskAnim) {
 				diskAnimPlaying.Stop ();
 				// The previous disk may have no Play/Pause children, so its buttons are swapped
 				// only when Pause exists.

@@ -23,6 +23,10 @@ public abstract class World : IDisposable
     protected static T Find<T>(int n = 0) where T : Component => (T)Host.Find(typeof(T).Name, n);
     protected static string Screen() => Host.Screen();
 
+    /// <summary>The song list's row of that song, as press names it.</summary>
+    protected static string Row(string song) =>
+        "SongItem#" + Engine.FindAll<SongItem>().ToList().FindIndex(r => r.songID == song);
+
     /// <summary>Plays the current song from Home and taps to start the run.</summary>
     protected void StartRun()
     {
