@@ -126,3 +126,169 @@ public class HomeTests : World
         Assert.True(Ball.b.mr.material.GetColor("_EmissionColor").r > 0.05f);
     }
 }
+
+public class HomeShopTests : World
+{
+    [Fact]
+    public void The_theme_carousel_snaps_and_a_theme_is_bought_or_unlocked_by_video_and_picks_the_game_scene()
+    {
+        Boot();
+        Press("HomeManager.ShowThemeList");
+        Wait(0.4f);
+        var list = ThemeList.instance;
+        Press("ThemeList.NextBtn");
+        Wait(1);
+        Assert.Equal(-260, list.panel.anchoredPosition.x, 0);
+        Press("ThemeList.StartDrag");
+        list.panel.anchoredPosition = new Vector2(-300, 0);
+        Wait(0.1f);
+        Press("ThemeList.EndDrag");
+        Wait(1);
+        Assert.Equal(-520, list.panel.anchoredPosition.x, 0);
+        Press("ThemeList.PrevBtn");
+        Wait(1);
+        Press("ThemeItem#1.PayDiamonds");
+        Wait(0.5f);
+        Assert.NotNull(Find<NeedDiamonds>());
+        Assert.False(CoreData.IsOpenTheme(1));
+        CoreData.instance.SetDiamonds(RemoteVariables.ThemePrice);
+        Press("ThemeItem#1.PayDiamonds");
+        Assert.True(CoreData.IsOpenTheme(1));
+        Assert.Equal(1, CoreData.GetSelectedTheme());
+        Press("ThemeList.NextBtn");
+        Wait(1);
+        Press("ThemeItem#2.PlayVideo");
+        Wait(1.2f);
+        Assert.True(CoreData.IsOpenTheme(2));
+        Assert.Equal(2, CoreData.GetSelectedTheme());
+        Press("ThemeItem#2.Active");
+        Wait(0.5f);
+        Assert.True(HomeManager.instance.homeContainer.activeSelf);
+        StartRun();
+        Assert.Equal("Theme2", Engine.sceneName);
+        Assert.Equal("Snow", GameController.controller.streakPs.name);
+    }
+
+    [Fact]
+    public void Sound_and_music_switches_are_saved_and_act_at_once_and_rate_us_opens_the_store_page()
+    {
+        Boot();
+        Press("SettingList.SoundToggle");
+        Assert.DoesNotContain("sound:", Printed(() => Press("HomeManager.ShowBallList")));
+        Press("SettingList.MusicToggle");
+        Assert.False(HomeManager.instance.groundMusic.source.isPlaying);
+        Assert.Contains("open url: http://play.google.com/store/apps/details?id=" + Application.identifier, Printed(() => Press("SettingList.RateUs")));
+        Boot();
+        Assert.False(Configuration.instance.SoundIsOn());
+        Assert.False(HomeManager.instance.groundMusic.source.isPlaying);
+        Assert.Equal("V" + Application.version, Find<SettingList>().versionText.text);
+        Assert.Equal(LocalizationManager.instance.GetLocalizedValue("OFF"), Find<SettingList>().music.transform.Find("Text").GetComponent<UnityEngine.UI.Text>().text);
+        StartRun();
+        Steer(0.6f);
+        Assert.Equal(0f, SuperpoweredSDK.instance.GetVolume());
+    }
+
+    [Fact]
+    public void The_language_popup_changes_every_text_and_is_remembered()
+    {
+        Boot();
+        Press("SettingList.ShowLanguageSelection");
+        Wait(0.1f);
+        Host.Click("French");
+        Assert.Contains("HomeTab/Play: Jouer", Screen());
+        Assert.Equal("French", Find<SettingList>().langText.text);
+        Boot();
+        Assert.Contains("HomeTab/Play: Jouer", Screen());
+    }
+
+    [Fact]
+    public void Remove_ads_is_unpaid_in_the_store_and_once_paid_no_interstitial_shows_and_the_popup_stays_closed()
+    {
+        Boot();
+        Press("SettingList.ShowAdsPurchase");
+        Assert.True(HomeManager.instance.adsPurchase.gameObject.activeSelf);
+        Press("AdsPurchase.PurchaseButton");
+        Wait(0.1f);
+        Assert.Equal(0, Configuration.instance.isNoAds);
+        Assert.Contains("The purchase did not go through", Screen());
+        UnityPurchasing.ApproveNextPurchaseForTest();
+        Press("AdsPurchase.PurchaseButton");
+        Wait(0.5f);
+        Assert.Equal(1, PlayerPrefs.GetInt("noads"));
+        Assert.False(HomeManager.instance.adsPurchase.gameObject.activeSelf);
+        Press("SettingList.ShowAdsPurchase");
+        Assert.False(HomeManager.instance.adsPurchase.gameObject.activeSelf);
+        Assert.DoesNotContain("ads: interstitial", Printed(AdsManager.instance.RequestInterstitialVideo));
+        Configuration.instance.isNoAds = 0;
+        Assert.Contains("ads: interstitial", Printed(AdsManager.instance.RequestInterstitialVideo));
+    }
+
+    [Fact]
+    public void The_diamond_shop_pays_for_a_watched_video_and_for_a_package_only_once_paid()
+    {
+        Boot();
+        Press("TopBar.ShowShop");
+        Wait(0.4f);
+        Press("Shop.ShowAds");
+        Wait(1.7f);
+        Assert.Equal(20, CoreData.instance.GetDiamonds());
+        Press("Shop.PurchasePackage", "2");
+        Wait(0.6f);
+        Assert.Equal(20, CoreData.instance.GetDiamonds());
+        UnityPurchasing.ApproveNextPurchaseForTest();
+        Press("Shop.PurchasePackage", "2");
+        Wait(1);
+        Assert.Equal(520, CoreData.instance.GetDiamonds());
+        Assert.Contains("Thank you for your purchase!", Screen());
+        Press("Shop.Close");
+        Wait(0.5f);
+        Assert.Null(Find<Shop>());
+    }
+
+    [Fact]
+    public void The_free_video_popup_lists_the_offers_unlocks_what_is_watched_and_then_plays_with_it()
+    {
+        Boot();
+        Press("TopBar.ShowFreeVideo");
+        Wait(0.4f);
+        var items = Engine.FindAll<FreeVideoItem>().ToList();
+        Assert.Equal(new[] { FREEVIDEO_TYPE.DIAMOND, FREEVIDEO_TYPE.THEME, FREEVIDEO_TYPE.BALL, FREEVIDEO_TYPE.BALL, FREEVIDEO_TYPE.SONG, FREEVIDEO_TYPE.SONG, FREEVIDEO_TYPE.SONG }, items.Select(i => i.type));
+        Press("FreeVideoItem#2.Button_Click");
+        Wait(1.2f);
+        Assert.True(CoreData.IsOpenBall(6));
+        Assert.True(items[2].transform.Find("Play").gameObject.activeSelf);
+        Press("FreeVideoItem#4.Button_Click");
+        Wait(1.2f);
+        Assert.Equal(SONGTYPE.OPEN, Configuration.GetSongType("TrapHipHop.mp3", "LOCK"));
+        Assert.Contains("OpenedItem(Clone)/Name: Trap Hip Hop", Screen());
+        Press("FreeVideoItem#0.Button_Click");
+        Wait(1.7f);
+        Assert.Equal(20, CoreData.instance.GetDiamonds());
+        Press("FreeVideoItem#2.Button_Click");
+        Wait(2);
+        Assert.Equal(6, CoreData.GetSelectedBall());
+        Assert.Equal("Theme0", Engine.sceneName);
+    }
+
+    [Fact]
+    public void A_message_does_its_action_on_close()
+    {
+        Boot();
+        Util.ShowMessage("hello", 1);
+        Press("HomeManager.ShowThemeList");
+        Wait(0.4f);
+        Press("MessagePopup.Close");
+        Wait(0.4f);
+        Assert.True(HomeManager.instance.homeContainer.activeSelf);
+        StartRun();
+        Fall();
+        Press("GameCompletedUI.Replay");
+        Util.ShowMessage("over", 2);
+        Press("MessagePopup.Close");
+        Assert.True(UIController.ui.gameover.activeSelf);
+        Util.ShowMessage("home", 1);
+        Press("MessagePopup.Close");
+        Wait(1.5f);
+        Assert.Equal("Home", Engine.sceneName);
+    }
+}

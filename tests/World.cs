@@ -23,6 +23,16 @@ public abstract class World : IDisposable
     protected static T Find<T>(int n = 0) where T : Component => (T)Host.Find(typeof(T).Name, n);
     protected static string Screen() => Host.Screen();
 
+    /// <summary>What the stand-ins print while the action runs.</summary>
+    protected static string Printed(Action action)
+    {
+        var output = new StringWriter();
+        var was = Console.Out;
+        Console.SetOut(output);
+        try { action(); } finally { Console.SetOut(was); }
+        return output.ToString();
+    }
+
     /// <summary>The song list's row of that song, as press names it.</summary>
     protected static string Row(string song) =>
         "SongItem#" + Engine.FindAll<SongItem>().ToList().FindIndex(r => r.songID == song);
