@@ -292,3 +292,79 @@ public class HomeShopTests : World
         Assert.Equal("Home", Engine.sceneName);
     }
 }
+
+public class DailyGiftTests : World
+{
+    static void LastClaim(int day, int daysAgo) => Configuration.SetDailyGift(day, System.DateTime.Now.AddDays(-daysAgo).ToString());
+
+    [Fact]
+    public void The_calendar_offers_the_next_day_once_a_day_pays_its_diamonds_and_counts_down_to_midnight()
+    {
+        Boot();
+        Press("HomeManager.ShowDailyGift");
+        var gift = HomeManager.instance.dailyGift;
+        Assert.True(gift.claimBtn.activeSelf);
+        Assert.Same(gift.days[0].transform, gift.diamonEffect.transform.parent);
+        Press("DailyGift.Claim");
+        Wait(1);
+        Assert.Equal(10, CoreData.instance.GetDiamonds());
+        Assert.Equal(0, Configuration.GetDailyGiftNumber());
+        gift.Prepare();
+        Assert.False(gift.claimBtn.activeSelf);
+        Assert.Matches(@"^\d\d : \d\d : \d\d$", gift.countDownText.text);
+        LastClaim(0, 1);
+        gift.Prepare();
+        Press("DailyGift.Claim");
+        Wait(1);
+        Assert.Equal(30, CoreData.instance.GetDiamonds());
+        Assert.Equal(1, Configuration.GetDailyGiftNumber());
+    }
+
+    [Fact]
+    public void Day_five_opens_a_random_locked_ball_or_pays_200_when_all_are_open()
+    {
+        Boot();
+        var gift = HomeManager.instance.dailyGift;
+        LastClaim(3, 1);
+        Press("HomeManager.ShowDailyGift");
+        Press("DailyGift.Claim");
+        Assert.Equal(1, Enumerable.Range(1, 7).Count(CoreData.IsOpenBall));
+        Assert.Equal(0, CoreData.instance.GetDiamonds());
+        for (int i = 1; i < Scenes.Balls; i++) CoreData.SetOpenBall(i);
+        LastClaim(3, 1);
+        gift.Prepare();
+        Press("DailyGift.Claim");
+        Wait(1);
+        Assert.Equal(200, CoreData.instance.GetDiamonds());
+    }
+
+    [Fact]
+    public void A_missed_day_or_the_end_of_the_week_starts_the_calendar_again_and_a_date_ahead_offers_nothing()
+    {
+        Boot();
+        LastClaim(2, 2);
+        Boot();
+        var gift = HomeManager.instance.dailyGift;
+        Assert.False(gift.claimBtn.activeSelf);
+        Assert.Equal(-2, Configuration.GetDailyGiftNumber());
+        gift.Prepare();
+        Assert.True(gift.claimBtn.activeSelf);
+        Assert.Same(gift.days[0].transform, gift.diamonEffect.transform.parent);
+        gift.Claim();
+        LastClaim(6, 1);
+        gift.Prepare();
+        Assert.Equal(-2, Configuration.GetDailyGiftNumber());
+        LastClaim(1, -1);
+        gift.Prepare();
+        Assert.False(gift.claimBtn.activeSelf);
+    }
+
+    [Fact]
+    public void A_songs_saved_type_wins_over_the_configs()
+    {
+        Boot();
+        Assert.Equal(SONGTYPE.INVITE, Configuration.GetSongType("x.mp3", "INVITE"));
+        Configuration.SetOpenSong("x.mp3");
+        Assert.Equal(SONGTYPE.OPEN, Configuration.GetSongType("x.mp3", "INVITE"));
+    }
+}
