@@ -30,6 +30,7 @@ public static class Host
         ResetStatics(typeof(Engine).Assembly, typeof(CoreData).Assembly);
         paused = false;
         Application.persistentDataPath = options.data;
+        Directory.CreateDirectory(options.data);
         if (options.server != null)
         {
             RemoteVariables.ConfigPath = options.server.TrimEnd('/') + "/songconfig.csv";

@@ -113,6 +113,7 @@ public class RemoteFilesData : MonoBehaviour
                 {
                     songList = configs;
                     SaveFile(www.text, fileName);
+                    SaveModifiedDate(www, fileName);
                 }
             }
         }
@@ -124,6 +125,7 @@ public class RemoteFilesData : MonoBehaviour
                 if (LocalizationManager.instance.GetDictionary(www.text) == true)
                 {
                     SaveFile(www.text, fileName);
+                    SaveModifiedDate(www, fileName);
                 }
             }
         }
@@ -210,6 +212,18 @@ public class RemoteFilesData : MonoBehaviour
         }
         return null;
     }
+    /// <summary>
+    /// Keeps the Last-Modified of a cached file, which GetModifiedDate compares with the server's.
+    /// </summary>
+    void SaveModifiedDate(WWW www, string fileName)
+    {
+        string lastModified;
+        if (www.responseHeaders.TryGetValue("Last-Modified", out lastModified))
+        {
+            PlayerPrefs.SetString("Last-Modified-" + fileName, lastModified);
+        }
+    }
+
     public static string GetFileName(int level)
     {
         return level.ToString();
