@@ -159,7 +159,7 @@ namespace UnityEngine
         public string playing;
         public void Play(string state) { playing = state; }
         public void Play(string state, int layer, float normalizedTime) { playing = state; }
-        public void StopPlayback() { playing = null; }
+        public void StopPlayback() { }
     }
 
     public class Animation : Behaviour

@@ -1,0 +1,153 @@
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using Facebook.Unity;
+using Firebase.Database;
+using UnityEngine;
+using Xunit;
+
+public class OnlineTests : World
+{
+    const string Account = "{\"id\":\"1001\",\"name\":\"Ann\",\"friends\":[{\"id\":\"1002\",\"name\":\"Bob\"},{\"id\":\"1003\",\"name\":\"Cid\"},{\"id\":\"1009\",\"name\":\"Nobody\"}]}";
+
+    static string Player(string name, string fb, int total, int song) =>
+        $"\"uid_{fb}\":{{\"name\":\"{name}\",\"fbId\":\"{fb}\",\"photoUrl\":\"file:///no/such/photo.png\",\"score\":{{\"Total\":{total},\"abcplayground\":{song}}}}}";
+
+    /// <summary>Bob and Cid are Ann's friends; twelve other players fill the global boards.</summary>
+    string Database(string annRecord = null)
+    {
+        var others = Enumerable.Range(0, 12).Select(i => ($"P{i}", (2000 + i).ToString(), 100 + i * 10)).ToList();
+        var users = new List<string> { Player("Bob", "1002", 60, 60), Player("Cid", "1003", 5, 5) };
+        users.AddRange(others.Select(o => Player(o.Item1, o.Item2, o.Item3, o.Item3)));
+        if (annRecord != null) users.Add(annRecord);
+        var board = string.Join(",", new[] { "\"uid_1002\":60", "\"uid_1003\":5" }.Concat(others.Select(o => $"\"uid_{o.Item2}\":{o.Item3}")));
+        var json = "{\"Users\":{" + string.Join(",", users) + "},\"Links\":{\"1002\":\"uid_1002\",\"1003\":\"uid_1003\"},"
+            + "\"LeaderBoards\":{\"Total\":{" + board + "},\"abcplayground\":{" + board + "}}}";
+        Directory.CreateDirectory(options.data);
+        var file = Path.Combine(options.data, "firebase.json");
+        File.WriteAllText(file, json);
+        return file;
+    }
+
+    void LogIn(string annRecord = null)
+    {
+        Directory.CreateDirectory(options.data);
+        options.facebook = Path.Combine(options.data, "facebook.json");
+        File.WriteAllText(options.facebook, Account);
+        options.firebase = Database(annRecord);
+        Boot();
+        Press("LeaderBoardUI.FacebookLogin_Click");
+        Assert.True(HomeManager.instance.overlay.activeSelf);
+        Wait(0.5f);
+    }
+
+    static object Db(string path) => FirebaseDatabase.DefaultInstance.RootReference.Child(path).GetValueAsync().Result.Value;
+
+    [Fact]
+    public void A_new_user_logs_in_uploads_its_scores_gets_ten_diamonds_and_loads_its_friends()
+    {
+        Boot();
+        CoreData.SetBestScore(42, "abcplayground.mp3");
+        LogIn();
+        Assert.False(HomeManager.instance.overlay.activeSelf);
+        Assert.Equal("uid_1001", CoreUser.instance.user.auId);
+        Assert.Equal(10, CoreData.instance.GetDiamonds());
+        Assert.Equal(42L, Db("LeaderBoards/abcplayground/uid_1001"));
+        Assert.Equal(42L, Db("Users/uid_1001/score/Total"));
+        Assert.Equal("uid_1001", Db("Links/1001"));
+        Assert.NotNull(Db("Users/uid_1001/gameData"));
+        Assert.True(CoreUser.instance.loadedFriend);
+        Assert.Equal(new[] { "uid_1002", "uid_1001", "uid_1003" }, CoreUser.instance.GetFriendList("Total").Select(u => u.auId));
+        Assert.Equal("2", Find<LeaderBoardUI>().profileText.text);
+        Assert.True(Find<LeaderBoardUI>().shareText.activeSelf);
+    }
+
+    [Fact]
+    public void An_existing_user_gets_its_saved_progress_restored()
+    {
+        var gameData = "{\\\"diamonds\\\":77,\\\"balls\\\":\\\"0,5\\\",\\\"selected_ball\\\":5,\\\"beststarsabcplayground.mp3\\\":2,\\\"TrapHipHop.mp3\\\":\\\"OPEN\\\"}";
+        LogIn($"\"uid_1001\":{{\"name\":\"Ann\",\"fbId\":\"1001\",\"score\":{{\"abcplayground\":33}},\"gameData\":\"{gameData}\"}}");
+        Assert.Equal(77, CoreData.instance.GetDiamonds());
+        Assert.Equal("77", TopBar.instance.diamiondText.text);
+        Assert.True(CoreData.IsOpenBall(5));
+        Assert.Equal(5, CoreData.GetSelectedBall());
+        Assert.Equal(33, CoreData.GetBestScore("abcplayground.mp3"));
+        Assert.Equal(2, CoreData.GetBestStars("abcplayground.mp3"));
+        Assert.Contains("OpenedItem(Clone)/Name: Trap Hip Hop", Screen());
+        Assert.Equal(1, PlayerPrefs.GetInt("bonus_fb_login"));
+    }
+
+    [Fact]
+    public void A_login_without_an_account_is_cancelled_and_clears_the_overlay()
+    {
+        Boot();
+        Press("LeaderBoardUI.FacebookLogin_Click");
+        Wait(0.1f);
+        Assert.False(HomeManager.instance.overlay.activeSelf);
+        Assert.Null(CoreUser.instance.user);
+    }
+
+    [Fact]
+    public void The_friends_board_ranks_the_player_and_friends_and_the_global_board_reads_the_ordered_scores_with_ranks()
+    {
+        Boot();
+        CoreData.SetBestScore(42, "abcplayground.mp3");
+        LogIn();
+        Press("HomeManager.ShowLeaderBoard");
+        Wait(0.5f);
+        var rows = Engine.FindAll<BoardItem>().Where(b => b.name != "Me").ToList();
+        Assert.Equal(new[] { "Bob", "Ann", "Cid" }, rows.Select(r => r.nameText.text));
+        Assert.Equal("Score: 60", rows[0].scoreText.text);
+        Assert.Same(Find<BoardManager>().total_rank1, rows[0].rankBg.sprite);
+        Assert.Same(Find<BoardManager>().avatarDefault, rows[0].avatarImage.sprite);
+
+        Press("BoardManager.ShowGlobalBoard");
+        Wait(0.5f);
+        rows = Engine.FindAll<BoardItem>().Where(b => b.name != "Me").ToList();
+        Assert.Equal(15, rows.Count);
+        Assert.Equal(new[] { "P11", "P10", "P9" }, rows.Take(3).Select(r => r.nameText.text));
+        Assert.Equal(Enumerable.Range(1, 15).Select(i => i > 3 ? i.ToString() : ""), rows.Select(r => r.rankText.text));
+        var me = Find<BoardManager>().boardItemMe;
+        Assert.Equal("14", me.rankText.text);
+        Assert.Equal("Score: 42", me.scoreText.text);
+
+        Press("BoardManager.Close");
+        Wait(0.5f);
+        Press(Row("abcplayground.mp3") + ".ShowBoard");
+        Wait(0.5f);
+        Assert.Contains("LeaderBoard/Title: ABC Playground", Screen());
+    }
+
+    [Fact]
+    public void A_new_best_is_written_to_the_record_and_both_boards_and_pause_backs_up_the_progress()
+    {
+        LogIn();
+        StartRun();
+        Steer(3);
+        Fall();
+        int score = GameController.controller.score;
+        Assert.Equal((long)score, Db("LeaderBoards/abcplayground/uid_1001"));
+        Assert.Equal((long)score, Db("LeaderBoards/Total/uid_1001"));
+        Assert.Equal((long)score, Db("Users/uid_1001/score/abcplayground"));
+        CoreData.instance.SetDiamonds(123);
+        Host.Pause();
+        Assert.Contains("\"diamonds\":123", (string)Db("Users/uid_1001/gameData"));
+        Assert.False(Configuration.IntroIsOn());
+        Host.Resume();
+    }
+
+    [Fact]
+    public void Sharing_the_app_link_or_inviting_pays_ten_diamonds_once()
+    {
+        LogIn();
+        Wait(1);
+        Press("LeaderBoardUI.FacebookLogin_Click");
+        Wait(1);
+        Assert.Equal(20, CoreData.instance.GetDiamonds());
+        Assert.False(Find<SongList>().facebookButton.activeSelf);
+        Press("CoreUser.FacebookInvite", "false");
+        Press("LeaderBoardUI.FacebookLogin_Click");
+        Wait(1);
+        Assert.Equal(20, CoreData.instance.GetDiamonds());
+    }
+}
