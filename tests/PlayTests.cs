@@ -83,6 +83,25 @@ public class PlayTests : World
     }
 }
 
+public class LoadFailureTests : World
+{
+    [Fact]
+    public void A_song_that_does_not_load_is_deleted_shows_download_failed_and_goes_back_home()
+    {
+        Boot();
+        File.WriteAllText(Path.Combine(options.data, "abcplayground.mp3"), "not an mp3");
+        Press("HomeManager.Play");
+        Wait(6);
+        Assert.Equal("Home", Engine.sceneName);
+        Assert.False(File.Exists(Path.Combine(options.data, "abcplayground.mp3")));
+        Assert.Contains("Message: Download failed. Please try again!", Screen());
+        Press("MessagePopup.Close");
+        Press("HomeManager.Play");
+        Wait(2);
+        Assert.Equal("Theme0", Engine.sceneName);
+    }
+}
+
 public class GameOverTests : World
 {
     [Fact]
