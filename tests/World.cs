@@ -19,6 +19,12 @@ public abstract class World : IDisposable
     }
 
     protected static void Wait(float seconds) => Host.Wait(seconds);
+    /// <summary>Runs frames until the condition holds, for work that waits on this machine's network.</summary>
+    protected static void WaitFor(Func<bool> condition, float seconds = 20)
+    {
+        for (int i = 0; i < seconds * 60 && !condition(); i++) Wait(1 / 60f);
+    }
+
     protected static void Press(string spec, params string[] args) => Host.Press(spec, args);
     protected static T Find<T>(int n = 0) where T : Component => (T)Host.Find(typeof(T).Name, n);
     protected static string Screen() => Host.Screen();
