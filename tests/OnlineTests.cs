@@ -14,9 +14,9 @@ public class OnlineTests : World
         $"\"uid_{fb}\":{{\"name\":\"{name}\",\"fbId\":\"{fb}\",\"photoUrl\":\"file:///no/such/photo.png\",\"score\":{{\"Total\":{total},\"abcplayground\":{song}}}}}";
 
     /// <summary>Bob and Cid are Ann's friends; twelve other players fill the global boards.</summary>
-    string Database(string annRecord = null)
+    string Database(string annRecord = null, int count = 12)
     {
-        var others = Enumerable.Range(0, 12).Select(i => ($"P{i}", (2000 + i).ToString(), 100 + i * 10)).ToList();
+        var others = Enumerable.Range(0, count).Select(i => ($"P{i}", (2000 + i).ToString(), 100 + i * 10)).ToList();
         var users = new List<string> { Player("Bob", "1002", 60, 60), Player("Cid", "1003", 5, 5) };
         users.AddRange(others.Select(o => Player(o.Item1, o.Item2, o.Item3, o.Item3)));
         if (annRecord != null) users.Add(annRecord);
@@ -29,12 +29,12 @@ public class OnlineTests : World
         return file;
     }
 
-    void LogIn(string annRecord = null)
+    void LogIn(string annRecord = null, int players = 12)
     {
         Directory.CreateDirectory(options.data);
         options.facebook = Path.Combine(options.data, "facebook.json");
         File.WriteAllText(options.facebook, Account);
-        options.firebase = Database(annRecord);
+        options.firebase = Database(annRecord, players);
         Boot();
         Press("LeaderBoardUI.FacebookLogin_Click");
         Assert.True(HomeManager.instance.overlay.activeSelf);
@@ -59,6 +59,7 @@ public class OnlineTests : World
         Assert.True(CoreUser.instance.loadedFriend);
         Assert.Equal(new[] { "uid_1002", "uid_1001", "uid_1003" }, CoreUser.instance.GetFriendList("Total").Select(u => u.auId));
         Assert.Equal("2", Find<LeaderBoardUI>().profileText.text);
+        Assert.Contains("OpenedItem(Clone)/Rank/Text: 2", Screen());
         Assert.True(Find<LeaderBoardUI>().shareText.activeSelf);
     }
 
@@ -119,6 +120,23 @@ public class OnlineTests : World
     }
 
     [Fact]
+    public void Far_down_a_song_board_the_global_tab_shows_the_ten_players_above_and_those_below()
+    {
+        Boot();
+        CoreData.SetBestScore(42, "abcplayground.mp3");
+        LogIn(null, 60);
+        Press(Row("abcplayground.mp3") + ".ShowBoard");
+        Wait(0.5f);
+        Press("BoardManager.ShowGlobalBoard");
+        Wait(0.5f);
+        var rows = Engine.FindAll<BoardItem>().Where(b => b.name != "Me").ToList();
+        Assert.Equal(Enumerable.Range(52, 12).Select(i => i.ToString()), rows.Select(r => r.rankText.text));
+        Assert.Equal(new[] { "P8", "P7" }, rows.Take(2).Select(r => r.nameText.text));
+        Assert.Equal(new[] { "Bob", "Ann", "Cid" }, rows.Skip(9).Select(r => r.nameText.text));
+        Assert.Equal("62", Find<BoardManager>().boardItemMe.rankText.text);
+    }
+
+    [Fact]
     public void A_new_best_is_written_to_the_record_and_both_boards_and_pause_backs_up_the_progress()
     {
         LogIn();
@@ -126,6 +144,7 @@ public class OnlineTests : World
         Steer(3);
         Fall();
         int score = GameController.controller.score;
+        Assert.Equal("2", UIController.ui.gameover.GetComponent<GameCompletedUI>().rankText.text);
         Assert.Equal((long)score, Db("LeaderBoards/abcplayground/uid_1001"));
         Assert.Equal((long)score, Db("LeaderBoards/Total/uid_1001"));
         Assert.Equal((long)score, Db("Users/uid_1001/score/abcplayground"));
