@@ -156,7 +156,6 @@ namespace Firebase.Database
 
         internal static object Copy(object value) => value is Dictionary<string, object> map ? map.ToDictionary(p => p.Key, p => Copy(p.Value)) : value;
 
-        public bool Exists => Value != null;
         public long ChildrenCount => Children.LongCount();
 
         public IEnumerable<DataSnapshot> Children =>

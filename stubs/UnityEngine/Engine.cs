@@ -94,7 +94,6 @@ namespace UnityEngine
             if (networkInFlight > 0) System.Threading.Thread.Sleep(16);
             frame++;
             Time.time = frame * FrameTime;
-            Time.frameCount = frame;
             Input.BeginFrame();
             while (posted.TryDequeue(out var action)) Guard(action);
             if (pendingLoad != null && pendingLoad.allowSceneActivation) LoadScene();

@@ -8,7 +8,6 @@ namespace UnityEngine
     public class Collider : Component
     {
         public bool enabled = true;
-        public bool isTrigger = true;
         public Rigidbody attachedRigidbody => gameObject.GetComponent<Rigidbody>();
         internal virtual (Vector3 min, Vector3 max) Bounds()
         {

@@ -58,7 +58,6 @@ namespace UnityEngine
             pixels = new Color[width * height];
             for (int i = 0; i < pixels.Length; i++) pixels[i] = Color.white;
         }
-        public Color GetPixel(int x, int y) => pixels[y * width + x];
         public void SetPixel(int x, int y, Color c) { if (x >= 0 && y >= 0 && x < width && y < height) pixels[y * width + x] = c; }
         public Color[] GetPixels(int x, int y, int w, int h)
         {
@@ -81,8 +80,7 @@ namespace UnityEngine
     public class Sprite : Object
     {
         public Texture2D texture { get; private set; }
-        public Rect rect { get; private set; }
-        public static Sprite Create(Texture2D texture, Rect rect, Vector2 pivot) => new Sprite { texture = texture, rect = rect, name = "sprite" };
+        public static Sprite Create(Texture2D texture, Rect rect, Vector2 pivot) => new Sprite { texture = texture, name = "sprite" };
     }
 
     public class ParticleSystem : Component
@@ -165,8 +163,7 @@ namespace UnityEngine
     public class Animation : Behaviour
     {
         public bool isPlaying { get; private set; }
-        public int playCount;
-        public bool Play() { isPlaying = true; playCount++; return true; }
+        public bool Play() { isPlaying = true; return true; }
         public void Stop() { isPlaying = false; }
     }
 
@@ -191,7 +188,6 @@ namespace UnityEngine
     {
         public AudioClip clip;
         public bool loop;
-        public float volume = 1;
         public bool isPlaying { get; private set; }
         public void Play() { isPlaying = true; Console.WriteLine("music: play " + clip?.name); }
         public void Stop() { if (isPlaying) Console.WriteLine("music: stop " + clip?.name); isPlaying = false; }
