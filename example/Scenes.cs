@@ -39,7 +39,7 @@ public static class Scenes
                 new[] { new GradientAlphaKey(1, 0), new GradientAlphaKey(0, 1) });
         }
         Node("CoreData", null).Add<CoreData>().ballGradient = gradients;
-        Node("Configuration", null).Add<Configuration>().defaultCurve = Bump();
+        Node("Configuration", null).Add<Configuration>().defaultCurve = AnimationCurve.Linear(0, 0, 1, 1);
         Node("RemoteFilesData", null).Add<RemoteFilesData>();
         Node("LocalizationManager", null).Add<LocalizationManager>();
         Node("SuperpoweredSDK", null).Add<SuperpoweredSDK>();
@@ -562,8 +562,11 @@ public static class Scenes
         ui.bestScoreText = Text("Best", t);
         ui.rankText = Text("Rank", t);
         ui.menuButton = Button("Menu", t);
+        ui.menuButton.onClick.AddListener(ui.Back);
         ui.replayButton = Button("Replay", t, "REPLAY");
+        ui.replayButton.onClick.AddListener(ui.Replay);
         ui.shareButton = Button("Share", t);
+        ui.shareButton.onClick.AddListener(ui.Share);
         ui.unlockSong = UI("UnlockSong", t);
         ui.unlockSongName = Text("Name", ui.unlockSong.transform);
         ui.unlockSongAuthor = Text("Author", ui.unlockSong.transform);

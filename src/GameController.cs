@@ -102,6 +102,7 @@ public class GameController : MonoBehaviour {
 		Ball.b.ph.rb.useGravity = true;
 		Ball.b.ph.Jump();
 		Spawner.s.MoveBlock(0);
+		UIController.ui.gameui.SetActive(false);
 
 		if (streakPs != null)
 		{

@@ -13,7 +13,7 @@ public static class RemoteVariables
     // Tiles: pool size, distance between tiles, widest lane, sizes and streak triggers.
     public static int Block_Total = 10;
     public static float Block_Span = 4f;
-    public static float Block_MaxDistance = 3f;
+    public static float Block_MaxDistance = 4.5f;
     public static float Block_PerfectSize = 0.25f;
     public static int Block_PerfectTrigger = 5;
     public static int Block_BadTrigger = 3;

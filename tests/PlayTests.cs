@@ -10,6 +10,7 @@ public class PlayTests : World
     {
         Boot();
         StartRun();
+        Assert.DoesNotContain("Tap to play", Screen());
         var lanes = Engine.FindAll<BoxCollider>().Where(c => c.CompareTag("Block")).OrderBy(c => c.transform.position.z).Select(c => c.transform.position.x).ToList();
         Assert.Equal(new[] { 0f, 0f, 0f }, lanes.Take(3));
         Assert.Equal(RemoteVariables.Block_MaxDistance - 1, System.Math.Abs(lanes[3]));
@@ -49,9 +50,10 @@ public class PlayTests : World
         Steer(12);
         Assert.True(GameController.controller.score > RemoteVariables.UpSpeedScore);
         Assert.True(Ball.b.ph.timeScale > 1);
-        Steer(8);
+        string printed = Printed(() => Steer(8));
         Assert.Contains("ENDLESS", string.Join(" ", Engine.Objects().Select(o => o.GetComponent<TextMesh>()).Where(t => t != null).Select(t => t.text)).ToUpper());
-        Steer(4);
+        printed += Printed(() => Steer(4));
+        Assert.Contains("sound: Sound/checkpoint", printed);
         Assert.True(GameController.controller.game);
         Assert.Equal(1, Ball.b.ph.endlessMode);
         Assert.True(SuperpoweredSDK.instance.IsPlaying());
@@ -118,7 +120,9 @@ public class GameOverTests : World
         Assert.Equal(score, CoreData.GetBestScore("abcplayground.mp3"));
         Assert.Equal(score, CoreData.GetBestScore("Total"));
         Assert.Equal(0, GameController.controller.stars);
+        Host.Touch(540);
         Wait(1.5f);
+        Assert.False(GameController.controller.game);
         Assert.Contains("GameCompleted/Score: " + score, Screen());
         Assert.Contains("GameCompleted/Best: Best: " + score, Screen());
     }
@@ -134,15 +138,21 @@ public class GameOverTests : World
         Fall();
         Assert.True(UIController.ui.continueui.activeSelf);
         Assert.Contains("ContinueUI/CountDown: 5", Screen());
+        Host.Touch(540);
+        Wait(1 / 60f);
+        Assert.False(GameController.controller.game);
+        Host.Release();
         float stoppedAt = Spawner.s.savedMusicTime;
         Host.Click("Continue");
         Wait(1.2f);
         Assert.False(UIController.ui.continueui.activeSelf);
         Assert.True(Ball.b.gameObject.activeSelf);
         Assert.Equal(0, Ball.b.transform.position.x, 3);
+        Assert.Contains("Tap to play", Screen());
         Host.Touch(540);
         Wait(1 / 60f);
         Assert.True(GameController.controller.game);
+        Assert.DoesNotContain("Tap to play", Screen());
         Assert.Equal(stoppedAt, SuperpoweredSDK.instance.GetPosition(), 1);
         Steer(2);
         Assert.True(GameController.controller.score >= score + 3);
@@ -164,7 +174,7 @@ public class GameOverTests : World
         Assert.True(UIController.ui.gameover.activeSelf);
         Assert.False(UIController.ui.continueui.activeSelf);
 
-        Press("GameCompletedUI.Replay");
+        Host.Click("Replay");
         Assert.False(UIController.ui.gameover.activeSelf);
         Assert.Equal(0, GameController.controller.score);
         Host.Touch(540);
@@ -238,20 +248,25 @@ public class GameOverTests : World
 
 public class CompletedTests : World
 {
-    void EndARunWithOneStar()
+    /// <summary>Returns the first star's size on the frame it shows.</summary>
+    float EndARunWithOneStar()
     {
         Boot();
         StartRun();
         Steer(6.8f);
         Fall();
         Host.Click("Cancel");
-        Wait(1.5f);
+        var star = UIController.ui.gameover.GetComponent<GameCompletedUI>().star1;
+        WaitFor(() => star.activeSelf, 1.5f);
+        float shown = star.transform.localScale.x;
+        Wait(1);
+        return shown;
     }
 
     [Fact]
     public void The_completed_screen_counts_up_shows_the_stars_pays_the_first_star_and_offers_the_next_song()
     {
-        EndARunWithOneStar();
+        Assert.Equal(13, EndARunWithOneStar());
         Assert.Equal(1, GameController.controller.stars);
         Assert.True(UIController.ui.gameover.GetComponent<GameCompletedUI>().star1.activeSelf);
         Assert.Equal(1, CoreData.GetBestStars("abcplayground.mp3"));
@@ -291,7 +306,7 @@ public class CompletedTests : World
     public void Share_rank_and_back_do_what_their_buttons_say()
     {
         EndARunWithOneStar();
-        Press("GameCompletedUI.Share");
+        Host.Click("Share");
         Wait(1.1f);
         Assert.True(File.Exists(Path.Combine(options.data, "screenshot.png")));
         Assert.False(UIController.ui.gameover.GetComponent<GameCompletedUI>().shareScene.activeSelf);
@@ -304,7 +319,7 @@ public class CompletedTests : World
         Wait(0.5f);
         Assert.Null(Find<BoardManager>());
 
-        Press("GameCompletedUI.Back");
+        Host.Click("Menu");
         Wait(1.5f);
         Assert.Equal("Home", Engine.sceneName);
     }

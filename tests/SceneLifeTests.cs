@@ -1,3 +1,4 @@
+using System.Collections.Generic;
 using System.Linq;
 using UnityEngine;
 using Xunit;
@@ -23,12 +24,22 @@ public class SceneLifeTests : World
     }
 
     [Fact]
-    public void In_a_run_the_camera_follows_trees_move_ahead_hands_follow_the_drag_and_tiles_fly_in_and_sink()
+    public void In_a_run_the_camera_follows_trees_move_ahead_hands_hint_the_drag_and_tiles_fly_in_and_sink()
     {
         Boot();
         CoreData.SetOpenTheme(2);
         CoreData.SetSelectedTheme(2);
-        StartRun();
+        Press("HomeManager.Play");
+        Wait(2);
+        // The hands hint at the drag while "Tap to play" shows: each emits on the side it moves to.
+        var hands = Find<HandEffect>();
+        hands.transform.position += Vector3.right;
+        Wait(1 / 60f);
+        Assert.Equal(1.8f, hands.right.emission.rateOverTime.constant);
+        Assert.Equal(0f, hands.left.emission.rateOverTime.constant);
+        Host.Touch(540);
+        Wait(0.1f);
+        Assert.False(hands.left.isPlaying);
         var santa = Find<SantaAnim>();
         Vector2 start = santa.rect.anchoredPosition;
         Steer(2.3f);
@@ -41,21 +52,26 @@ public class SceneLifeTests : World
         Assert.All(trees, t => Assert.True(t.position.z > Spawner.s.followCamera.transform.position.z - 6));
         Assert.Contains(trees, t => t.position.z >= 120);
 
-        var hands = Find<HandEffect>();
-        Host.Drag(540 + 3 * 108);
-        Wait(0.1f);
-        Assert.Equal(1.8f, hands.right.emission.rateOverTime.constant);
-        Assert.Equal(0f, hands.left.emission.rateOverTime.constant);
-
         float ahead = 0, sunk = 0;
+        var lastZ = new Dictionary<PlatformJoker, float>();
+        var rises = new Dictionary<PlatformJoker, int>();
+        int longestRise = 0;
         for (int i = 0; i < 60; i++)
         {
             Steer(1 / 60f);
             var tiles = Engine.FindAll<PlatformJoker>().ToList();
             ahead = System.Math.Max(ahead, tiles.Max(p => p.transform.position.z) - Ball.b.transform.position.z);
             sunk = System.Math.Min(sunk, tiles.Min(p => p.transform.position.y));
+            foreach (var tile in tiles)
+            {
+                // A tile jumps ahead when it is moved and again when its fly-in starts, then only comes closer.
+                rises[tile] = lastZ.TryGetValue(tile, out float z) && tile.transform.position.z > z ? rises.GetValueOrDefault(tile) + 1 : 0;
+                longestRise = System.Math.Max(longestRise, rises[tile]);
+                lastZ[tile] = tile.transform.position.z;
+            }
         }
         Assert.True(ahead > 60);
+        Assert.InRange(longestRise, 1, 2);
         Assert.True(sunk < -0.1f);
         Assert.True(GameController.controller.game);
     }

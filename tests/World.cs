@@ -69,7 +69,7 @@ public abstract class World : IDisposable
     /// <summary>Drags the ball far off the tiles and waits for the fall to end the run.</summary>
     protected static void Fall()
     {
-        Host.Drag(1080);
+        Host.Drag(2000);
         for (int i = 0; i < 120 && GameController.controller.game; i++) Wait(1 / 60f);
         Host.Release();
         Wait(1 / 60f);
