@@ -185,6 +185,9 @@ public static class Scenes
         var list = tab.Add<ThemeList>();
         list.scrollRect = tab.Add<ScrollRect>();
         list.panel = (RectTransform)UI("Panel", tab.transform).transform;
+        list.scrollRect.content = list.panel;
+        list.scrollRect.onBeginDrag.AddListener(list.StartDrag);
+        list.scrollRect.onEndDrag.AddListener(list.EndDrag);
         list.center = (RectTransform)UI("Center", tab.transform).transform;
         list.bttn = new List<ThemeItem>();
         for (int i = 0; i < Themes; i++)

@@ -66,6 +66,7 @@ public class SongList : MonoBehaviour {
 		foreach (GameObject item in items) {
 			Destroy(item);
 		}
+		items.Clear();
 
 		Start ();
 	}
@@ -96,13 +97,13 @@ public class SongList : MonoBehaviour {
 		go.SetActive (true);
 		go.transform.SetParent (openedItem.transform.parent, false);
 		go.transform.localPosition = source.localPosition;
+		items[items.IndexOf(source.gameObject)] = go;
 		DestroyObject (source.gameObject);
 	}
 	
 	public void OpenSongByID(string songId){
 		foreach(GameObject item in items){
-			// Rows replaced by OpenSong are destroyed but remain in items. Destroyed objects
-			// compare equal to null, so they are skipped.
+			// OpenSong puts the new row in the old one's place in items.
 			if(item != null && item.GetComponent<SongItem>().songID == songId){
 				OpenSong(item.transform);
 				break;

@@ -79,6 +79,13 @@ public class ThemeList : MonoBehaviour
         }
     }
 
+    void OnEnable()
+    {
+        // Showing the themes tab again unlocks a carousel that a tap on the centred theme locked.
+        allowScroll = true;
+        scrollRect.enabled = true;
+    }
+
     void Update()
     {
         if (allowScroll)
@@ -248,7 +255,7 @@ public class ThemeList : MonoBehaviour
             }
             else if (bttn[minButtonNum].status == THEME_STATUS.OPENED || bttn[minButtonNum].status == THEME_STATUS.CURRENT)
             {
-                // Once locked, nothing in this class sets allowScroll back to true.
+                // Locked until the themes tab is shown again (OnEnable).
                 allowScroll = false;
                 scrollRect.enabled = false;
             }

@@ -1,3 +1,4 @@
+using System;
 using System.IO;
 using System.Linq;
 using UnityEngine;
@@ -73,8 +74,13 @@ public class HomeTests : World
     }
 
     [Fact]
-    public void A_rows_disk_previews_the_song_and_the_home_music_stops_and_comes_back()
+    public void A_rows_disk_previews_the_song_from_the_device_or_a_file_server_and_the_home_music_stops_and_comes_back()
     {
+        string folder = Path.Combine(options.data, "server");
+        Directory.CreateDirectory(folder);
+        File.Copy(Path.Combine(AppContext.BaseDirectory, "Resources/Sound/songconfig.csv"), Path.Combine(folder, "songconfig.csv"));
+        File.Copy(Path.Combine(AppContext.BaseDirectory, "StreamingAssets/Timeflies.mp3"), Path.Combine(folder, "NightRunner.mp3"));
+        options.server = new Uri(folder).AbsoluteUri;
         Boot();
         var music = HomeManager.instance.groundMusic.source;
         Assert.True(music.isPlaying);
@@ -92,6 +98,10 @@ public class HomeTests : World
         Press("SongItem#0.ItemPlaySong");
         Wait(0.2f);
         Assert.Equal(0f, SuperpoweredSDK.instance.GetVolume());
+        Press(Row("NightRunner.mp3") + ".ItemPlaySong");
+        Wait(0.5f);
+        Assert.True(SuperpoweredSDK.instance.IsPlaying());
+        Assert.False(SongItem.loadingImg.activeSelf);
     }
 
     [Fact]
@@ -129,6 +139,17 @@ public class HomeTests : World
 
 public class HomeShopTests : World
 {
+    /// <summary>A finger drag across the carousel by that many pixels, held for that long.</summary>
+    static void DragThemes(float pixels, float seconds)
+    {
+        Host.Touch(540);
+        Wait(1 / 60f);
+        Host.Drag(540 + pixels);
+        Wait(seconds);
+        Host.Release();
+        Wait(1);
+    }
+
     [Fact]
     public void The_theme_carousel_snaps_and_a_theme_is_bought_or_unlocked_by_video_and_picks_the_game_scene()
     {
@@ -139,12 +160,12 @@ public class HomeShopTests : World
         Press("ThemeList.NextBtn");
         Wait(1);
         Assert.Equal(-260, list.panel.anchoredPosition.x, 0);
-        Press("ThemeList.StartDrag");
-        list.panel.anchoredPosition = new Vector2(-300, 0);
-        Wait(0.1f);
-        Press("ThemeList.EndDrag");
-        Wait(1);
+        DragThemes(-40, 0.05f);
         Assert.Equal(-520, list.panel.anchoredPosition.x, 0);
+        DragThemes(-140, 0.5f);
+        Assert.Equal(-780, list.panel.anchoredPosition.x, 0);
+        Press("ThemeList.PrevBtn");
+        Wait(1);
         Press("ThemeList.PrevBtn");
         Wait(1);
         Press("ThemeItem#1.PayDiamonds");
@@ -161,9 +182,14 @@ public class HomeShopTests : World
         Wait(1.2f);
         Assert.True(CoreData.IsOpenTheme(2));
         Assert.Equal(2, CoreData.GetSelectedTheme());
+        Press("ThemeList.MapClicked", "2");
         Press("ThemeItem#2.Active");
         Wait(0.5f);
         Assert.True(HomeManager.instance.homeContainer.activeSelf);
+        Press("HomeManager.ShowThemeList");
+        Wait(0.4f);
+        DragThemes(40, 0.05f);
+        Assert.Equal(-260, list.panel.anchoredPosition.x, 0);
         StartRun();
         Assert.Equal("Theme2", Engine.sceneName);
         Assert.Equal("Snow", GameController.controller.streakPs.name);

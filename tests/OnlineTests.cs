@@ -64,7 +64,7 @@ public class OnlineTests : World
     }
 
     [Fact]
-    public void An_existing_user_gets_its_saved_progress_restored()
+    public void An_existing_user_gets_its_saved_progress_restored_and_its_rows_move_up_for_the_share_bonus()
     {
         var gameData = "{\\\"diamonds\\\":77,\\\"balls\\\":\\\"0,5\\\",\\\"selected_ball\\\":5,\\\"beststarsabcplayground.mp3\\\":2,\\\"TrapHipHop.mp3\\\":\\\"OPEN\\\"}";
         LogIn($"\"uid_1001\":{{\"name\":\"Ann\",\"fbId\":\"1001\",\"score\":{{\"abcplayground\":33}},\"gameData\":\"{gameData}\"}}");
@@ -76,6 +76,15 @@ public class OnlineTests : World
         Assert.Equal(2, CoreData.GetBestStars("abcplayground.mp3"));
         Assert.Contains("OpenedItem(Clone)/Name: Trap Hip Hop", Screen());
         Assert.Equal(1, PlayerPrefs.GetInt("bonus_fb_login"));
+
+        // The rows, restored and then one unlocked by video, move up together for the share bonus.
+        Press(Row("Timeflies.mp3") + ".ItemClick");
+        Wait(1.2f);
+        Press("LeaderBoardUI.FacebookLogin_Click");
+        Wait(1);
+        var rows = Engine.FindAll<SongItem>().Select(r => r.transform.localPosition.y).OrderByDescending(y => y).ToList();
+        float top = Find<SongList>().openedItem.transform.localPosition.y - 350;
+        Assert.Equal(Enumerable.Range(0, 7).Select(i => top - 105f * i), rows);
     }
 
     [Fact]

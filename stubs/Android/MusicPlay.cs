@@ -25,7 +25,7 @@ namespace com.minonia.superpowered
             positionMs = 0;
             loadedPath = path;
             download = null;
-            if (path.StartsWith("http")) { result = -1; download = new WWW(path); }
+            if (path.StartsWith("http") || path.StartsWith("file://")) { result = -1; download = new WWW(path); }
             else Open(File.Exists(path) ? File.ReadAllBytes(path) : null);
             if (playAfterLoad && result == 0) onSuperpoweredPlay();
             return "";

@@ -100,6 +100,7 @@ namespace UnityEngine
             foreach (var mb in Behaviours())
                 if (!mb.started && mb.onEnableCalled && !mb.destroyed) { mb.started = true; Send(mb, "Start"); }
             Physics.Simulate(components);
+            foreach (var scroll in FindAll<UI.ScrollRect>().ToList()) Guard(scroll.Pointer);
             foreach (var mb in Behaviours())
                 if (mb.started && mb.onEnableCalled && !mb.destroyed) Send(mb, "Update");
             foreach (var co in coroutines.ToList())

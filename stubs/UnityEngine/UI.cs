@@ -65,7 +65,30 @@ namespace UnityEngine.UI
         public ButtonClickedEvent onClick = new ButtonClickedEvent();
     }
 
-    public class ScrollRect : Behaviour { }
+    /// <summary>A scroll view under the finger: a drag moves its content one unit a pixel while it is
+    /// enabled and horizontal. onBeginDrag and onEndDrag stand in for the scene's EventTrigger
+    /// entries on the same object.</summary>
+    public class ScrollRect : Behaviour
+    {
+        public RectTransform content;
+        public bool horizontal = true;
+        public UnityEvent onBeginDrag = new UnityEvent(), onEndDrag = new UnityEvent();
+        float lastX;
+        bool dragging;
+
+        internal void Pointer()
+        {
+            float x = Input.mousePosition.x;
+            if (Input.GetMouseButtonDown(0)) lastX = x;
+            else if (Input.GetMouseButton(0) && x != lastX)
+            {
+                if (!dragging) { dragging = true; onBeginDrag.Invoke(); }
+                if (enabled && horizontal) content.anchoredPosition += Vector2.right * (x - lastX);
+                lastX = x;
+            }
+            else if (Input.GetMouseButtonUp(0) && dragging) { dragging = false; onEndDrag.Invoke(); }
+        }
+    }
 }
 
 namespace UnityEngine.SceneManagement
