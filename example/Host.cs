@@ -74,6 +74,11 @@ public static class Host
     public static Component Find(string type, int n = 0) =>
         Engine.FindAll<Component>().Where(c => c.GetType().Name == type).ElementAtOrDefault(n);
 
+    /// <summary>No button is wired to these: the store's callbacks, which only a paid purchase calls,
+    /// and the no-ads and diamond setters, which the game's own code calls.</summary>
+    static readonly string[] notButtons = { "Shop.CompletedPurchase", "AdsPurchase.CompletedPurchase", "Configuration.AddNoAds",
+        "CoreData.SetDiamonds", "CoreData.IncreaseDiamonds", "TopBar.UpdateDiamond" };
+
     /// <summary>What a scene button wired to the method does: "Type[#n].Method".</summary>
     public static void Press(string spec, params string[] args)
     {
@@ -81,6 +86,7 @@ public static class Host
         string type = spec.Substring(0, dot), method = spec.Substring(dot + 1);
         int n = 0;
         if (type.Contains('#')) { n = int.Parse(type.Substring(type.IndexOf('#') + 1)); type = type.Substring(0, type.IndexOf('#')); }
+        if (notButtons.Contains(type + "." + method)) throw new ArgumentException(spec + " is not a button");
         var target = Find(type, n) ?? throw new ArgumentException("no active " + type + "#" + n);
         var m = target.GetType().GetMethods(BindingFlags.Public | BindingFlags.Instance)
             .Where(x => x.Name == method && x.GetParameters().Length >= args.Length && x.GetParameters().Skip(args.Length).All(p => p.IsOptional))

@@ -107,7 +107,7 @@ public class Configuration : MonoBehaviour
 
     public static string GetDailyGiftDate()
     {
-        return PlayerPrefs.GetString("dailygift_date", DateTime.Now.AddDays(-1).ToString());
+        return GetSavedString("dailygift_date", DateTime.Now.AddDays(-1).ToString());
     }
 
     public static void SetDailyGift(int number, string date)
@@ -121,7 +121,17 @@ public class Configuration : MonoBehaviour
     /// </summary>
     public static SONGTYPE GetSongType(string path, string defaultType)
     {
-        return (SONGTYPE)Enum.Parse(typeof(SONGTYPE), PlayerPrefs.GetString(path, defaultType));
+        return (SONGTYPE)Enum.Parse(typeof(SONGTYPE), GetSavedString(path, defaultType));
+    }
+
+    /// <summary>
+    /// The string saved under the key, else the default. A restored backup holds "" for a key that
+    /// was never set, so a saved empty string counts as not set.
+    /// </summary>
+    public static string GetSavedString(string key, string defaultValue)
+    {
+        string value = PlayerPrefs.GetString(key, defaultValue);
+        return value == string.Empty ? defaultValue : value;
     }
 
     public static void SetOpenSong(string path)

@@ -93,7 +93,7 @@ public class CoreData : MonoBehaviour
     // Open sets are saved as comma-separated ids, e.g. "0,3,6".
     static bool IsOpen(string key, int id, int openAtFirst)
     {
-        string ids = "," + PlayerPrefs.GetString(key, openAtFirst.ToString()) + ",";
+        string ids = "," + Configuration.GetSavedString(key, openAtFirst.ToString()) + ",";
         return ids.Contains("," + id + ",");
     }
 
@@ -101,7 +101,7 @@ public class CoreData : MonoBehaviour
     {
         if (!IsOpen(key, id, openAtFirst))
         {
-            PlayerPrefs.SetString(key, PlayerPrefs.GetString(key, openAtFirst.ToString()) + "," + id);
+            PlayerPrefs.SetString(key, Configuration.GetSavedString(key, openAtFirst.ToString()) + "," + id);
         }
     }
 

@@ -261,6 +261,11 @@ public class HomeShopTests : World
         Press("Shop.PurchasePackage", "2");
         Wait(0.6f);
         Assert.Equal(20, CoreData.instance.GetDiamonds());
+        string refused = Printed(() => Host.Run(new StringReader("press Shop.CompletedPurchase 3\npress AdsPurchase.CompletedPurchase\n"
+            + "press Configuration.AddNoAds\npress CoreData.SetDiamonds 5000\npress CoreData.IncreaseDiamonds 5000\npress TopBar.UpdateDiamond 1200\n")));
+        Assert.Equal(6, refused.Split('\n').Count(l => l.StartsWith("? ")));
+        Assert.Equal(20, CoreData.instance.GetDiamonds());
+        Assert.Equal(0, PlayerPrefs.GetInt("noads"));
         UnityPurchasing.ApproveNextPurchaseForTest();
         Press("Shop.PurchasePackage", "2");
         Wait(1);

@@ -64,27 +64,47 @@ public class OnlineTests : World
     }
 
     [Fact]
-    public void An_existing_user_gets_its_saved_progress_restored_and_its_rows_move_up_for_the_share_bonus()
+    public void An_existing_user_gets_what_its_backup_saved_restored_and_its_rows_move_up_for_the_share_bonus()
     {
-        var gameData = "{\\\"diamonds\\\":77,\\\"balls\\\":\\\"0,5\\\",\\\"selected_ball\\\":5,\\\"beststarsabcplayground.mp3\\\":2,\\\"TrapHipHop.mp3\\\":\\\"OPEN\\\"}";
-        LogIn($"\"uid_1001\":{{\"name\":\"Ann\",\"fbId\":\"1001\",\"score\":{{\"abcplayground\":33}},\"gameData\":\"{gameData}\"}}");
-        Assert.Equal(77, CoreData.instance.GetDiamonds());
-        Assert.Equal("77", TopBar.instance.diamiondText.text);
-        Assert.True(CoreData.IsOpenBall(5));
-        Assert.Equal(5, CoreData.GetSelectedBall());
-        Assert.Equal(33, CoreData.GetBestScore("abcplayground.mp3"));
-        Assert.Equal(2, CoreData.GetBestStars("abcplayground.mp3"));
-        Assert.Contains("OpenedItem(Clone)/Name: Trap Hip Hop", Screen());
-        Assert.Equal(1, PlayerPrefs.GetInt("bonus_fb_login"));
+        // A first run, on a fresh device, backs up a new user's progress.
+        LogIn();
+        StartRun();
+        Steer(2);
+        Fall();
+        int score = GameController.controller.score;
+        Host.Click("Menu");
+        Wait(1.5f);
+        Press(Row("Timeflies.mp3") + ".ItemClick");
+        Wait(1.2f);
+        Host.Pause();
+        Host.Resume();
+        string record = System.Text.Json.JsonSerializer.Serialize(Db("Users/uid_1001"));
+
+        // A second run, on another fresh device, logs in as that user.
+        string first = options.data;
+        options.data = Path.Combine(first, "second");
+        LogIn("\"uid_1001\":" + record);
+        Assert.False(HomeManager.instance.overlay.activeSelf);
+        Assert.Equal(10, CoreData.instance.GetDiamonds());
+        Assert.Equal("10", TopBar.instance.diamiondText.text);
+        Assert.Equal(score, CoreData.GetBestScore("abcplayground.mp3"));
+        Assert.True(CoreData.IsOpenBall(0));
+        Assert.True(CoreData.IsOpenTheme(RemoteVariables.DefaultTheme));
+        Assert.Contains("OpenedItem(Clone)/Name: Time Flies", Screen());
+        Assert.Contains("OpenedItem(Clone)/Name: ABC Playground", Screen());
+        Assert.Contains(CoreUser.instance.GetFriendList("Total"), u => u.auId == "uid_1002");
+        Press("HomeManager.ShowDailyGift");
+        Assert.True(HomeManager.instance.dailyGift.gameObject.activeSelf);
 
         // The rows, restored and then one unlocked by video, move up together for the share bonus.
-        Press(Row("Timeflies.mp3") + ".ItemClick");
+        Press(Row("OceanDrive.mp3") + ".ItemClick");
         Wait(1.2f);
         Press("LeaderBoardUI.FacebookLogin_Click");
         Wait(1);
         var rows = Engine.FindAll<SongItem>().Select(r => r.transform.localPosition.y).OrderByDescending(y => y).ToList();
         float top = Find<SongList>().openedItem.transform.localPosition.y - 350;
         Assert.Equal(Enumerable.Range(0, 7).Select(i => top - 105f * i), rows);
+        options.data = first;
     }
 
     [Fact]
@@ -151,15 +171,17 @@ public class OnlineTests : World
         LogIn();
         StartRun();
         Steer(3);
-        Fall();
+        string printed = Printed(Fall);
         int score = GameController.controller.score;
+        Assert.Contains("firebase: set LeaderBoards/abcplayground/uid_1001 " + score, printed);
         Assert.Equal("2", UIController.ui.gameover.GetComponent<GameCompletedUI>().rankText.text);
         Assert.Equal((long)score, Db("LeaderBoards/abcplayground/uid_1001"));
         Assert.Equal((long)score, Db("LeaderBoards/Total/uid_1001"));
         Assert.Equal((long)score, Db("Users/uid_1001/score/abcplayground"));
         CoreData.instance.SetDiamonds(123);
-        Host.Pause();
+        printed = Printed(Host.Pause);
         Assert.Contains("\"diamonds\":123", (string)Db("Users/uid_1001/gameData"));
+        Assert.Contains("firebase: set Users/uid_1001/gameData {", printed);
         Assert.False(Configuration.IntroIsOn());
         Host.Resume();
     }

@@ -1,7 +1,7 @@
 // Stand-in for the Firebase Realtime Database (Firebase.Database): a small working replacement that
 // keeps one JSON-like tree in memory. Child paths, GetValueAsync snapshots, multi-path
 // UpdateChildrenAsync, and OrderByValue with StartAt, EndAt, LimitToFirst and LimitToLast. Its
-// starting data can be loaded from a JSON file.
+// starting data can be loaded from a JSON file; each write is printed ("firebase: set PATH VALUE").
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -135,7 +135,12 @@ namespace Firebase.Database
         /// <summary>Each key is a path below this reference; every value is written at once.</summary>
         public FirebaseTask<object> UpdateChildrenAsync(IDictionary<string, object> update)
         {
-            foreach (var pair in update) db.Set(Child(pair.Key).path, pair.Value);
+            foreach (var pair in update)
+            {
+                var target = Child(pair.Key).path;
+                Console.WriteLine("firebase: set " + string.Join("/", target) + " " + (pair.Value as string ?? JsonSerializer.Serialize(pair.Value)));
+                db.Set(target, pair.Value);
+            }
             return new FirebaseTask<object>(null);
         }
     }
