@@ -65,13 +65,12 @@ namespace UnityEngine.UI
         public ButtonClickedEvent onClick = new ButtonClickedEvent();
     }
 
-    /// <summary>A scroll view under the finger: a drag moves its content one unit a pixel while it is
-    /// enabled and horizontal. onBeginDrag and onEndDrag stand in for the scene's EventTrigger
+    /// <summary>A horizontal scroll view under the finger: a drag moves its content one unit a pixel
+    /// while it is enabled. onBeginDrag and onEndDrag stand in for the scene's EventTrigger
     /// entries on the same object.</summary>
     public class ScrollRect : Behaviour
     {
         public RectTransform content;
-        public bool horizontal = true;
         public UnityEvent onBeginDrag = new UnityEvent(), onEndDrag = new UnityEvent();
         float lastX;
         bool dragging;
@@ -83,7 +82,7 @@ namespace UnityEngine.UI
             else if (Input.GetMouseButton(0) && x != lastX)
             {
                 if (!dragging) { dragging = true; onBeginDrag.Invoke(); }
-                if (enabled && horizontal) content.anchoredPosition += Vector2.right * (x - lastX);
+                if (enabled) content.anchoredPosition += Vector2.right * (x - lastX);
                 lastX = x;
             }
             else if (Input.GetMouseButtonUp(0) && dragging) { dragging = false; onEndDrag.Invoke(); }
