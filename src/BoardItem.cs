@@ -58,8 +58,11 @@ public class BoardItem : MonoBehaviour {
 
 		if(entry.photoUrl != null)
 			StartCoroutine (UpdateProfilePhoto (entry.photoUrl));
-		else
+		else {
+			// The row no longer shows a photo, so a later photo address is downloaded again.
+			photoUrl = null;
 			avatarImage.sprite = LeaderBoardUI.instance.boardManager.avatarDefault;
+		}
 	
 
 		// Only the row whose auId matches the signed-in user gets the highlighted background and
@@ -95,8 +98,10 @@ public class BoardItem : MonoBehaviour {
 		// Coroutines cannot start on an inactive object, so the default avatar is used instead.
 		if(url != null && gameObject.activeSelf)
 			StartCoroutine (UpdateProfilePhoto (url));
-		else
+		else {
+			photoUrl = null;
 			avatarImage.sprite = LeaderBoardUI.instance.boardManager.avatarDefault;
+		}
 	}
 
 

@@ -1,6 +1,7 @@
 using UnityEngine;
 using UnityEngine.UI;
 using Firebase.Database;
+using Firebase.Extensions;
 using System.Collections;
 using System.Collections.Generic;
 
@@ -123,7 +124,7 @@ public class BoardManager : PopupUI {
 
 			if (showMe) {
 
-				boardIcon.sprite = total_icon;
+				boardIcon.sprite = boardID == "Total" ? total_icon : song_icon;
 				boardItemMe.gameObject.SetActive (true);
 				boardItemMe.SetupMe (rank, myScore, CoreUser.instance.user.photoUrl);
 			}else 
@@ -221,10 +222,13 @@ public class BoardManager : PopupUI {
 
 					// Fetches every score at or above the user's, ascending; the child count is
 					// therefore the user's rank, e.g. 12 entries means rank 12.
-					CoreUser.instance.db.Child("LeaderBoards").Child(boardID).OrderByValue().StartAt(myScore).LimitToFirst(99999).GetValueAsync().ContinueWith(task => {
+					CoreUser.instance.db.Child("LeaderBoards").Child(boardID).OrderByValue().StartAt(myScore).LimitToFirst(99999).GetValueAsync().ContinueWithOnMainThread(task => {
 
 						if (task.IsFaulted) {
-
+							// A failed read leaves no list, so the next visit to the tab tries again.
+							globalList = null;
+							isLoadingGlobal = false;
+							loading.SetActive (false);
 						} else if (task.IsCompleted) {
 
 
@@ -259,10 +263,12 @@ public class BoardManager : PopupUI {
 									long r = globalList.Count;
 
 
-									CoreUser.instance.db.Child("LeaderBoards").Child(boardID).OrderByValue().EndAt(myScore - 1).LimitToLast(limit * 2 - globalList.Count).GetValueAsync().ContinueWith(task2 => {
+									CoreUser.instance.db.Child("LeaderBoards").Child(boardID).OrderByValue().EndAt(myScore - 1).LimitToLast(limit * 2 - globalList.Count).GetValueAsync().ContinueWithOnMainThread(task2 => {
 
 										if (task2.IsFaulted) {
-											
+											globalList = null;
+											isLoadingGlobal = false;
+											loading.SetActive (false);
 										} else if (task2.IsCompleted) {
 
 											r += task2.Result.ChildrenCount;
@@ -300,10 +306,12 @@ public class BoardManager : PopupUI {
 
 								r = task.Result.ChildrenCount;
 
-								CoreUser.instance.db.Child("LeaderBoards").Child(boardID).OrderByValue().EndAt(myScore - 1).LimitToLast(limit).GetValueAsync().ContinueWith(task2 => {
+								CoreUser.instance.db.Child("LeaderBoards").Child(boardID).OrderByValue().EndAt(myScore - 1).LimitToLast(limit).GetValueAsync().ContinueWithOnMainThread(task2 => {
 
 									if (task2.IsFaulted) {
-
+										globalList = null;
+										isLoadingGlobal = false;
+										loading.SetActive (false);
 									} else if (task2.IsCompleted) {
 
 										r += task2.Result.ChildrenCount;
@@ -360,10 +368,16 @@ public class BoardManager : PopupUI {
 
 		int itemDone = 0;
 
+		// A board with no scores has no record to wait for.
+		if (globalList.Count == 0) {
+			isLoadingGlobal = false;
+			InsertEntries(globalList, true);
+		}
+
 		foreach (var entry in globalList) {
 
 
-			CoreUser.instance.db.Child("Users").Child(entry.auId).GetValueAsync().ContinueWith(task => {
+			CoreUser.instance.db.Child("Users").Child(entry.auId).GetValueAsync().ContinueWithOnMainThread(task => {
 
 				if (task.IsFaulted) {
 
@@ -411,8 +425,10 @@ public class BoardManager : PopupUI {
 		// flag.
 		friendList = CoreUser.instance.GetFriendList(boardID);
 
+		// Redraws the tab on show; a friends list that arrives on the global tab waits for the
+		// friends tab.
 		if (gameObject != null && gameObject.activeSelf)
-			ShowFriendsBoard ();
+			ShowLeaderBoard (activedGlobal);
 	}
 
 

@@ -2,6 +2,7 @@ using System.Collections;
 using System.Collections.Generic;
 using UnityEngine;
 using Firebase;
+using Firebase.Extensions;
 using Firebase.Auth;
 using Facebook.Unity;
 using Firebase.Database;
@@ -172,7 +173,7 @@ public class CoreUser: MonoBehaviour
             Firebase.Auth.FacebookAuthProvider.GetCredential(accessToken);
         // Success needs no handling here, because the sign-in raises StateChanged and
         // AuthStateChanged builds the user; only the overlay has to be cleared on failure.
-        auth.SignInWithCredentialAsync(credential).ContinueWith(task =>
+        auth.SignInWithCredentialAsync(credential).ContinueWithOnMainThread(task =>
         {
             if (task.IsCanceled)
             {
@@ -208,7 +209,7 @@ public class CoreUser: MonoBehaviour
             if (needRestore)
             {
                 // read db
-                db.Child("Users").Child(user.auId).GetValueAsync().ContinueWith(task=> {
+                db.Child("Users").Child(user.auId).GetValueAsync().ContinueWithOnMainThread(task=> {
                     if (task.IsFaulted)
                     {
                         // Clearing the user lets a later auth event try the read again.
@@ -322,7 +323,7 @@ public class CoreUser: MonoBehaviour
 
                 // "Links" maps a Facebook id to a Firebase user id; friends without a link are
                 // counted but not added.
-                db.Child("Links").Child(entry["id"].ToString()).GetValueAsync().ContinueWith(task =>
+                db.Child("Links").Child(entry["id"].ToString()).GetValueAsync().ContinueWithOnMainThread(task =>
                 {
                     // The callbacks can finish in any order, so the last one to finish, not the
                     // last one sent, starts the score load.
@@ -366,7 +367,7 @@ public class CoreUser: MonoBehaviour
             foreach (var friend in friendList)
             {
                 //load friend
-                db.Child("Users").Child(friend.auId).GetValueAsync().ContinueWith(task =>
+                db.Child("Users").Child(friend.auId).GetValueAsync().ContinueWithOnMainThread(task =>
                 {
                     count++;
                     if (task.IsFaulted)

@@ -85,6 +85,8 @@ public class LocalizationManager : MonoBehaviour {
 
             int rowIdx = 0;
             int colIdx = 0;
+            // The grid index of each supported language, since blank header cells are skipped.
+            List<int> supportedIdx = new List<int>();
             // GetUpperBound skips the last index, so the final row of the grid is never read, and
             // the same happens with the final column below.
             for(int i=0;i<grid.GetUpperBound(0);i++) {
@@ -97,6 +99,7 @@ public class LocalizationManager : MonoBehaviour {
                     }
 
                     supportedList.Add(temp);
+                    supportedIdx.Add(i);
                 }
             }
             
@@ -110,6 +113,7 @@ public class LocalizationManager : MonoBehaviour {
 
             if (rowIdx >= 0 && colIdx >= 0)
             {
+                colIdx = supportedIdx[colIdx];
                 for (int i = 0; i < grid.GetUpperBound(1); i++)
                 {
                     if (grid[rowIdx, i] != string.Empty)
@@ -119,6 +123,7 @@ public class LocalizationManager : MonoBehaviour {
                 }
             }
 
+            isReady = true;
             // Listeners are notified even when the dictionary ended up empty.
             if (OnLanguageChange != null)
             {

@@ -88,6 +88,10 @@ public class RemoteFilesData : MonoBehaviour
     {
         // Stored in the field so GetProgress and GetError can report on this download. The CSV
         // download uses a local instead and is not tracked.
+        if (www != null)
+        {
+            www.Dispose();
+        }
         www = new WWW(RemotePath(song));
         yield return www;
 
@@ -350,6 +354,12 @@ public class RemoteFilesData : MonoBehaviour
 
     public static string GetLanguageData()
     {
+        // A language file downloaded from the server wins over the bundled one.
+        string data = LoadFile(languageFileName);
+        if (data != string.Empty)
+        {
+            return data;
+        }
         TextAsset textA = Resources.Load(languageFileName.Replace(".csv", string.Empty)) as TextAsset;
         return textA.text;
     }

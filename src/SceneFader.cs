@@ -123,9 +123,13 @@ public class SceneFader : MonoBehaviour {
 				img.canvasRenderer.SetAlpha(.7f);
 			}
 		} else {
-			async = SceneManager.LoadSceneAsync(scene);
-			// Keeps the loaded scene from switching in until the song is ready at the end.
-			async.allowSceneActivation = false;
+			// A song's scene load starts below, once the song is ready, so a song that fails to
+			// load leaves no held load that would hold back every later one.
+			if (song == null) {
+				async = SceneManager.LoadSceneAsync(scene);
+				// Keeps the loaded scene from switching in until the end.
+				async.allowSceneActivation = false;
+			}
 			//load scene
 			text.transform.gameObject.SetActive (true);
 		}
@@ -172,9 +176,7 @@ public class SceneFader : MonoBehaviour {
 
 			SuperpoweredSDK.instance.UpdateMusicLength ();
 
-			if(newData){
-				async = SceneManager.LoadSceneAsync(scene);
-			}
+			async = SceneManager.LoadSceneAsync(scene);
 		}
 
 		// Without a song, async comes from the load started above.

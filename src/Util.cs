@@ -15,9 +15,8 @@ public class Util : MonoBehaviour {
 
     public static int Rand(int max)
     {
-        // Adding 0.5 makes max reachable after the truncation. For max 3 the range is 0 to 3.5,
-        // which gives 0 to 3.
-        return (int)Random.Range(0, max + 0.5f);
+        // The int Range leaves out its upper bound, so max + 1 gives 0 to max, each as likely.
+        return Random.Range(0, max + 1);
     }
 
     public static void ShowMessage(string msg,int setFunc = 0)
@@ -105,11 +104,11 @@ public class Util : MonoBehaviour {
     public static Texture2D RoundTexture(Texture2D sourceTex)
     {
         var newTextSize = sourceTex.height;
-        Texture2D newTex = new Texture2D(newTextSize, sourceTex.width);
+        Texture2D newTex = new Texture2D(sourceTex.width, newTextSize);
 
         float r = sourceTex.height / 2 - 1;
-        float centerW = sourceTex.height / 2 - 1;
-        float centerH = sourceTex.width / 2 - 1;
+        float centerW = sourceTex.width / 2 - 1;
+        float centerH = sourceTex.height / 2 - 1;
         int y, x;
         Color[] curColor = sourceTex.GetPixels(0, 0, sourceTex.width, sourceTex.height);
 

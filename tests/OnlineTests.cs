@@ -29,13 +29,17 @@ public class OnlineTests : World
         return file;
     }
 
-    void LogIn(string annRecord = null, int players = 12)
+    void LogIn(string annRecord = null, int players = 12, bool offline = false)
     {
         Directory.CreateDirectory(options.data);
         options.facebook = Path.Combine(options.data, "facebook.json");
-        File.WriteAllText(options.facebook, Account);
+        // Ann's photo: the head of a PNG 40 pixels wide and 20 high.
+        var photo = Path.Combine(options.data, "ann.png");
+        File.WriteAllBytes(photo, new byte[] { 0x89, (byte)'P', (byte)'N', (byte)'G', 13, 10, 26, 10, 0, 0, 0, 13, (byte)'I', (byte)'H', (byte)'D', (byte)'R', 0, 0, 0, 40, 0, 0, 0, 20 });
+        File.WriteAllText(options.facebook, Account.Replace("\"name\":\"Ann\"", "\"name\":\"Ann\",\"photo\":\"" + new System.Uri(photo).AbsoluteUri + "\""));
         options.firebase = Database(annRecord, players);
         Boot();
+        FirebaseDatabase.DefaultInstance.offline = offline;
         Press("LeaderBoardUI.FacebookLogin_Click");
         Assert.True(HomeManager.instance.overlay.activeSelf);
         Wait(0.5f);
@@ -61,6 +65,16 @@ public class OnlineTests : World
         Assert.Equal("2", Find<LeaderBoardUI>().profileText.text);
         Assert.Contains("OpenedItem(Clone)/Rank/Text: 2", Screen());
         Assert.True(Find<LeaderBoardUI>().shareText.activeSelf);
+        var photo = Find<LeaderBoardUI>().profileImage.sprite.texture;
+        Assert.Equal((40, 20), (photo.width, photo.height));
+    }
+
+    [Fact]
+    public void A_login_while_the_database_is_offline_shows_that_the_user_could_not_load()
+    {
+        LogIn(offline: true);
+        Assert.Null(CoreUser.instance.user);
+        Assert.Contains("Message: Can't load the user. Please restart the game!", Screen());
     }
 
     [Fact]
@@ -143,9 +157,37 @@ public class OnlineTests : World
 
         Press("BoardManager.Close");
         Wait(0.5f);
+        // The global tab, chosen before the friends have loaded, stays shown when they arrive.
         Press(Row("abcplayground.mp3") + ".ShowBoard");
+        Press("BoardManager.ShowGlobalBoard");
         Wait(0.5f);
         Assert.Contains("LeaderBoard/Title: ABC Playground", Screen());
+        Assert.Same(Find<BoardManager>().song_icon, Find<BoardManager>().boardIcon.sprite);
+        Assert.Equal(15, Engine.FindAll<BoardItem>().Count(b => b.name != "Me"));
+    }
+
+    [Fact]
+    public void The_global_tab_clears_its_loading_when_the_read_fails_or_the_board_is_empty_and_tries_again()
+    {
+        LogIn();
+        FirebaseDatabase.DefaultInstance.offline = true;
+        Press("HomeManager.ShowLeaderBoard");
+        Press("BoardManager.ShowGlobalBoard");
+        Wait(0.5f);
+        var board = Find<BoardManager>();
+        Assert.False(board.loading.activeSelf);
+        FirebaseDatabase.DefaultInstance.offline = false;
+        Press("BoardManager.ShowGlobalBoard");
+        Wait(0.5f);
+        Assert.Equal(15, Engine.FindAll<BoardItem>().Count(b => b.name != "Me"));
+
+        Press("BoardManager.Close");
+        Wait(0.5f);
+        Press(Row("TrapHipHop.mp3") + ".ShowBoard");
+        Press("BoardManager.ShowGlobalBoard");
+        Wait(0.5f);
+        Assert.False(board.loading.activeSelf);
+        Assert.Equal("--", board.boardItemMe.rankText.text);
     }
 
     [Fact]

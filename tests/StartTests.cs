@@ -35,6 +35,8 @@ public class StartTests : World
         Assert.Contains("HomeTab/Play: Play", Screen());
         Assert.Equal("NOT THERE", LocalizationManager.instance.GetLocalizedValue("NOT_THERE"));
         Assert.Equal(new[] { "Key", "English", "French", "Vietnamese" }, LocalizationManager.instance.supportedList);
+        LocalizationManager.instance.GetDictionary("Key,,English,French\nPLAY,,Go,Aller\n", "French");
+        Assert.Equal("Aller", LocalizationManager.instance.GetLocalizedValue("PLAY"));
     }
 
     [Fact]
@@ -91,6 +93,9 @@ public class ServerTests : World, IDisposable
         WaitFor(() => Screen().Contains("HomeTab/Play: Go"));
         Assert.Contains("HomeTab/Play: Go", Screen());
         Assert.True(File.Exists(Path.Combine(options.data, "localization.csv")));
+        Press("RemoteFilesData.UpdateLanguage");
+        Wait(0.1f);
+        Assert.Contains("HomeTab/Play: Go", Screen());
         var changed = new DateTime(2030, 1, 1, 0, 0, 0, DateTimeKind.Utc);
         server.Put("songconfig.csv", config + "Timeflies.mp3,Time Flies,VIDEO,0,100,0.6\n");
         File.SetLastWriteTimeUtc(Path.Combine(server.folder, "songconfig.csv"), changed);

@@ -2,6 +2,7 @@
 // keeps one JSON-like tree in memory. Child paths, GetValueAsync snapshots, multi-path
 // UpdateChildrenAsync, and OrderByValue with StartAt, EndAt, LimitToFirst and LimitToLast. Its
 // starting data can be loaded from a JSON file; each write is printed ("firebase: set PATH VALUE").
+// A test can take it offline, and every read then fails.
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -14,6 +15,8 @@ namespace Firebase.Database
     {
         static FirebaseDatabase instance;
         internal Dictionary<string, object> root = new Dictionary<string, object>();
+        /// <summary>Set by a test's own call: every read then fails, as it does with no connection.</summary>
+        public bool offline;
         public static FirebaseDatabase DefaultInstance => instance ?? (instance = new FirebaseDatabase());
         public DatabaseReference RootReference => new DatabaseReference(this, new string[0]);
 
@@ -110,6 +113,7 @@ namespace Firebase.Database
 
         public FirebaseTask<DataSnapshot> GetValueAsync()
         {
+            if (db.offline) return new FirebaseTask<DataSnapshot>(null, new Exception("Client is offline"));
             var value = DataSnapshot.Copy(db.Get(path));
             var key = path.Length == 0 ? null : path.Last();
             if (!byValue || !(value is Dictionary<string, object> map)) return new FirebaseTask<DataSnapshot>(new DataSnapshot(key, value));

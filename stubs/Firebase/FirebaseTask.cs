@@ -1,5 +1,7 @@
-// Stand-in for the tasks that the Firebase SDK returns. The work is done at once; a continuation
-// hung on with ContinueWith runs on the engine's frame loop thread, in order, at the next frame.
+// Stand-in for the tasks that the Firebase SDK returns. The work is done at once. A continuation
+// hung on with ContinueWith runs on a worker thread, as a .NET task's does; one hung on with
+// ContinueWithOnMainThread (Firebase.Extensions) runs on the engine's frame loop thread, in order,
+// at the next frame.
 using System;
 using UnityEngine;
 
@@ -19,6 +21,15 @@ namespace Firebase
             if (error != null) Exception = new AggregateException(error);
         }
 
-        public void ContinueWith(Action<FirebaseTask<T>> continuation) => Engine.Post(() => continuation(this));
+        public void ContinueWith(Action<FirebaseTask<T>> continuation) => System.Threading.Tasks.Task.Run(() => continuation(this));
+    }
+}
+
+namespace Firebase.Extensions
+{
+    public static class TaskExtension
+    {
+        public static void ContinueWithOnMainThread<T>(this FirebaseTask<T> task, Action<FirebaseTask<T>> continuation) =>
+            Engine.Post(() => continuation(task));
     }
 }

@@ -24,7 +24,8 @@ namespace UnityEngine
         static Dictionary<string, Action> sceneBuilders = new Dictionary<string, Action>();
         static Dictionary<string, Func<GameObject>> prefabBuilders = new Dictionary<string, Func<GameObject>>();
         static Dictionary<string, GameObject> prefabs = new Dictionary<string, GameObject>();
-        static AsyncOperation pendingLoad;
+        static Queue<AsyncOperation> pendingLoads = new Queue<AsyncOperation>();
+        static int mainThread;
         static int building;
         static bool makingAsset;
         internal static int networkInFlight;
@@ -40,6 +41,7 @@ namespace UnityEngine
         /// <summary>Runs a builder without sending messages, then wakes what it made.</summary>
         public static void Build(Action builder)
         {
+            mainThread = Environment.CurrentManagedThreadId;
             int before = roots.Count;
             building++;
             try { builder(); } finally { building--; }
@@ -80,6 +82,13 @@ namespace UnityEngine
         /// <summary>Queues work for the frame loop's thread; it runs at the start of the next frame.</summary>
         public static void Post(Action action) => posted.Enqueue(action);
 
+        /// <summary>The engine's objects, coroutines and PlayerPrefs answer only the frame loop's thread, as Unity's do.</summary>
+        internal static void MainThreadOnly(string what)
+        {
+            if (mainThread != 0 && Environment.CurrentManagedThreadId != mainThread)
+                throw new InvalidOperationException(what + " can only be called from the main thread.");
+        }
+
         public static void AddTween(Func<bool> stepUntilDone) => tweens.Add(stepUntilDone);
 
         public static void SendToAll(string message, params object[] args)
@@ -92,11 +101,13 @@ namespace UnityEngine
         public static void Step()
         {
             if (networkInFlight > 0) System.Threading.Thread.Sleep(16);
+            mainThread = Environment.CurrentManagedThreadId;
             frame++;
             Time.time = frame * FrameTime;
             Input.BeginFrame();
             while (posted.TryDequeue(out var action)) Guard(action);
-            if (pendingLoad != null && pendingLoad.allowSceneActivation) LoadScene();
+            // Loads run in order; one held by allowSceneActivation = false holds back those after it.
+            if (pendingLoads.Count > 0 && pendingLoads.Peek().allowSceneActivation) LoadScene();
             foreach (var mb in Behaviours())
                 if (!mb.started && mb.onEnableCalled && !mb.destroyed) { mb.started = true; Send(mb, "Start"); }
             Physics.Simulate(components);
@@ -204,6 +215,7 @@ namespace UnityEngine
 
         internal static void SetActive(GameObject go, bool value)
         {
+            MainThreadOnly("SetActive");
             if (go.active == value) return;
             bool was = go.activeInHierarchy;
             go.active = value;
@@ -367,6 +379,7 @@ namespace UnityEngine
         // ---- coroutines ----
         internal static Coroutine StartCoroutine(MonoBehaviour owner, IEnumerator routine)
         {
+            MainThreadOnly("StartCoroutine");
             if (routine == null) return null;
             if (!owner.gameObject.activeInHierarchy)
             {
@@ -426,13 +439,14 @@ namespace UnityEngine
         internal static AsyncOperation LoadSceneAsync(string name)
         {
             if (!sceneBuilders.ContainsKey(name)) throw new ArgumentException("Scene '" + name + "' couldn't be loaded");
-            return pendingLoad = new AsyncOperation { scene = name };
+            var op = new AsyncOperation { scene = name };
+            pendingLoads.Enqueue(op);
+            return op;
         }
 
         static void LoadScene()
         {
-            var op = pendingLoad;
-            pendingLoad = null;
+            var op = pendingLoads.Dequeue();
             foreach (var go in roots.ToList())
                 if (!go.keptAcrossScenes) DestroyNow(go);
             sceneName = op.scene;

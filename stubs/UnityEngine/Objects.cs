@@ -49,7 +49,7 @@ namespace UnityEngine
                 if (type != typeof(RectTransform)) AddComponent(type);
         }
 
-        public bool activeSelf => active;
+        public bool activeSelf { get { Engine.MainThreadOnly("get_activeSelf"); return active; } }
         public bool activeInHierarchy => active && !destroyed && (transform.parent is null || transform.parent.gameObject.activeInHierarchy);
         public void SetActive(bool value) => Engine.SetActive(this, value);
         public bool CompareTag(string t) => tag == t;
