@@ -577,7 +577,7 @@ public static class Scenes
         ui.unlockSongPrice = Text("Price", UI("PriceButton", ui.unlockSong.transform).transform);
         ui.unlockSongPlay = UI("PlayButton", ui.unlockSong.transform);
         ui.unlockVideo = UI("VideoButton", ui.unlockSong.transform);
-        ui.unlockPurchase = UI("PurchaseButton", ui.unlockSong.transform);
+        ui.unlockPurchase = UI("PurchaseButton", ui.unlockSongPrice.transform.parent);
         ui.star1 = UI("Star1", t).Hidden();
         ui.star2 = UI("Star2", t).Hidden();
         ui.star3 = UI("Star3", t).Hidden();

@@ -86,8 +86,9 @@ public class DailyGift : PopupUI {
 
 
 	public void ResetDailyGift() {
-		// Stores day -2 dated yesterday so the next Prepare offers day 0.
+		// Stores day -2 dated yesterday so that day 0 is offered now and by the next Prepare.
 		Configuration.SetDailyGift(-2, System.DateTime.Now.AddDays(-1).ToString());
+		activedDay = 0;
 		ActivatedDay(0);
 	}
 

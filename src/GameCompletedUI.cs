@@ -48,7 +48,8 @@ public class GameCompletedUI : MonoBehaviour
             unlockSongDesc.text = LocalizationManager.instance.GetLocalizedValue("NEW_SONG_CAN_UNLOCK");
             int diamonds = CoreData.instance.GetDiamonds();
             // Picks the first song in dictionary order that is affordable when locked, or that is
-            // video-unlockable.
+            // video-unlockable. The last round's pick is cleared first.
+            nextSong = null;
             foreach (Item i in RemoteFilesData.instance.songList.Values)
             {
                 SONGTYPE type = Configuration.GetSongType(i.path, i.type);
@@ -100,6 +101,7 @@ public class GameCompletedUI : MonoBehaviour
                     unlockSongPlay.SetActive(false);
                     unlockSongPrice.transform.parent.gameObject.SetActive(true);
                     unlockVideo.SetActive(false);
+                    unlockPurchase.SetActive(true);
                 }
                 else
                 {

@@ -46,7 +46,8 @@ public class SongItem : MonoBehaviour {
 	}
 
 	void OnDestroy(){
-		CoreUser.instance.onFriendLoaded -= handler;
+		if (CoreUser.instance != null)
+			CoreUser.instance.onFriendLoaded -= handler;
 	}
 
 	#region observer methods

@@ -452,9 +452,9 @@ public class Spawner : MonoBehaviour, GameSubscriber
 		Vector3 position = first.obj.transform.position;
 		foreach (Block clone in this.cloneList)
 		{
-			// Clones in the first tile's row stay hidden, because that tile is recentred under the
-			// ball.
-			if (!Mathf.Approximately(clone.obj.transform.position.z, first.obj.transform.position.z))
+			// Only the clones of the rows ahead come back: those in the first tile's row stay hidden,
+			// because that tile is recentred under the ball, and those behind were passed or unused.
+			if (clone.obj.transform.position.z > first.obj.transform.position.z)
 			{
 				clone.obj.SetActive(true);
 			}
@@ -532,6 +532,8 @@ public class Spawner : MonoBehaviour, GameSubscriber
 			this.bgsIm[i].transform.gameObject.SetActive(false);
 		}
 		this.bgsIm[this.currentBg].transform.gameObject.SetActive(true);
+		// An image faded out by an earlier background change is shown in full again.
+		this.bgsIm[this.currentBg].canvasRenderer.SetAlpha(1f);
 		for (int j = 0; j < RemoteVariables.Block_Total; j++)
 		{
 			this.blockList[j].ma.color = this.colors[this.currentBg];

@@ -230,9 +230,8 @@ public class SuperpoweredSDK : MonoBehaviour
 	{
 		PlayMusic();
         float orignial = 0.0f;
-        // Fades up to the volume current when the fade begins; if that is zero, the music plays
-        // silently.
-        float destination = GetVolume();
+        // Fades up to the volume that the music setting gives, as a song's start sets it.
+        float destination = Configuration.instance.MusicIsOn() ? 1f : 0f;
 	    if (timer > 0.0f) {
 	        float t = 0.0f;
 	        float delta = Time.deltaTime / timer;

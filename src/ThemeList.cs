@@ -216,11 +216,12 @@ public class ThemeList : MonoBehaviour
             {
                 SetSelectedItem(minButtonNum + 1, true);
             }
+            // The step's tween writes the panel after Update's snap each frame, so it leads until
+            // it ends, and the snap then holds the new item.
+            dragging = false;
         }
         else
         {
-            // dragging stays true after a flick while SetSelectedItem animates; an out-of-range
-            // flick clears it there instead.
             dragging = false;
         }
     }

@@ -108,7 +108,10 @@ public class TopBar : MonoBehaviour
         yield return new WaitForSeconds(.4f);
         diamondPlusText.transform.gameObject.SetActive(false);
 
-        if (amount < 0)
+        // The change still to count, signed, plus this one, so a gain and a loss that overlap
+        // net out.
+        int pending = updateSign * updateAmount + amount;
+        if (pending < 0)
         {
             updateSign = -1;
         }
@@ -117,8 +120,8 @@ public class TopBar : MonoBehaviour
             updateSign = 1;
         }
 
-        // amount times its own sign is always non-negative, so updateAmount stays a magnitude.
-        updateAmount += updateSign * amount;
+        // pending times its own sign is always non-negative, so updateAmount stays a magnitude.
+        updateAmount = updateSign * pending;
 
         // Per-frame step sized to deltaTime times 4; at 60 fps a change of 100 gives (int)1.67 * 4
         // = 4.

@@ -45,6 +45,8 @@ public class PlayTests : World
     public void A_long_run_speeds_up_shows_the_banner_and_goes_on_endless_with_the_music_restarted()
     {
         Boot();
+        CoreData.SetOpenTheme(1);
+        CoreData.SetSelectedTheme(1);
         StartRun();
         int background = System.Array.FindIndex(Spawner.s.bgsIm, i => i.gameObject.activeSelf);
         Steer(12);
@@ -60,6 +62,12 @@ public class PlayTests : World
         Assert.True(SuperpoweredSDK.instance.GetPosition() < SuperpoweredSDK.instance.musicLength / 2);
         Assert.True(Spawner.s.burnedEffect.gameObject.activeSelf);
         Assert.NotEqual(background, System.Array.FindIndex(Spawner.s.bgsIm, i => i.gameObject.activeSelf));
+
+        // A new game shows its first background in full, though the change faded it out.
+        Fall();
+        Host.Click("Cancel");
+        Host.Click("Replay");
+        Assert.Equal(1, Spawner.s.bgsIm[background].canvasRenderer.GetAlpha());
     }
 
     [Fact]
@@ -82,6 +90,12 @@ public class PlayTests : World
         Wait(1 / 60f);
         Assert.False(clone.transform.parent.gameObject.activeSelf);
         Assert.True(moved);
+
+        // A continue brings back only the clones of the rows ahead.
+        Fall();
+        Host.Click("Continue");
+        Wait(1.2f);
+        Assert.DoesNotContain(Engine.FindAll<BoxCollider>(), c => c.CompareTag("BlockClone") && c.transform.position.z <= Ball.b.transform.position.z);
     }
 }
 
@@ -300,6 +314,26 @@ public class CompletedTests : World
         Wait(0.5f);
         Assert.Equal(50, CoreData.instance.GetDiamonds());
         Assert.Equal(SONGTYPE.OPEN, Configuration.GetSongType("TrapHipHop.mp3", "LOCK"));
+    }
+
+    [Fact]
+    public void After_a_replay_the_next_song_is_picked_again_and_a_locked_one_offers_its_purchase()
+    {
+        Boot();
+        Configuration.SetOpenSong("OceanDrive.mp3");
+        StartRun();
+        Fall();
+        var completed = UIController.ui.gameover.GetComponent<GameCompletedUI>();
+        Assert.Contains("UnlockSong/Name: Time Flies", Screen());
+        Assert.False(completed.unlockPurchase.activeSelf);
+        Press("GameCompletedUI.UnlockNextSong");
+        Wait(1.2f);
+        Host.Click("Replay");
+        Host.Touch(540);
+        Wait(0.1f);
+        Fall();
+        Assert.Contains("UnlockSong/Name: Trap Hip Hop", Screen());
+        Assert.True(completed.unlockPurchase.activeSelf);
     }
 
     [Fact]
