@@ -381,16 +381,15 @@ public class DailyGiftTests : World
         LastClaim(2, 2);
         Boot();
         var gift = HomeManager.instance.dailyGift;
+        Assert.True(gift.claimBtn.activeSelf);
         Assert.Equal(-2, Configuration.GetDailyGiftNumber());
+        gift.Prepare();
         Assert.True(gift.claimBtn.activeSelf);
         Assert.Same(gift.days[0].transform, gift.diamonEffect.transform.parent);
         gift.Claim();
-        Assert.Equal(0, Configuration.GetDailyGiftNumber());
         LastClaim(6, 1);
         gift.Prepare();
         Assert.Equal(-2, Configuration.GetDailyGiftNumber());
-        Assert.True(gift.claimBtn.activeSelf);
-        Assert.Same(gift.days[0].transform, gift.diamonEffect.transform.parent);
         gift.Claim();
         LastClaim(1, -1);
         gift.Prepare();

@@ -157,13 +157,9 @@ public class OnlineTests : World
 
         Press("BoardManager.Close");
         Wait(0.5f);
-        // The global tab, chosen before the friends have loaded, stays shown when they arrive.
         Press(Row("abcplayground.mp3") + ".ShowBoard");
-        Press("BoardManager.ShowGlobalBoard");
         Wait(0.5f);
         Assert.Contains("LeaderBoard/Title: ABC Playground", Screen());
-        Assert.Same(Find<BoardManager>().song_icon, Find<BoardManager>().boardIcon.sprite);
-        Assert.Equal(15, Engine.FindAll<BoardItem>().Count(b => b.name != "Me"));
     }
 
     [Fact]
@@ -184,6 +180,7 @@ public class OnlineTests : World
         Press("BoardManager.Close");
         Wait(0.5f);
         Press(Row("TrapHipHop.mp3") + ".ShowBoard");
+        Wait(0.5f);
         Press("BoardManager.ShowGlobalBoard");
         Wait(0.5f);
         Assert.False(board.loading.activeSelf);

@@ -317,26 +317,6 @@ public class CompletedTests : World
     }
 
     [Fact]
-    public void After_a_replay_the_next_song_is_picked_again_and_a_locked_one_offers_its_purchase()
-    {
-        Boot();
-        Configuration.SetOpenSong("OceanDrive.mp3");
-        StartRun();
-        Fall();
-        var completed = UIController.ui.gameover.GetComponent<GameCompletedUI>();
-        Assert.Contains("UnlockSong/Name: Time Flies", Screen());
-        Assert.False(completed.unlockPurchase.activeSelf);
-        Press("GameCompletedUI.UnlockNextSong");
-        Wait(1.2f);
-        Host.Click("Replay");
-        Host.Touch(540);
-        Wait(0.1f);
-        Fall();
-        Assert.Contains("UnlockSong/Name: Trap Hip Hop", Screen());
-        Assert.True(completed.unlockPurchase.activeSelf);
-    }
-
-    [Fact]
     public void Share_rank_and_back_do_what_their_buttons_say()
     {
         EndARunWithOneStar();

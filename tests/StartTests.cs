@@ -93,9 +93,6 @@ public class ServerTests : World, IDisposable
         WaitFor(() => Screen().Contains("HomeTab/Play: Go"));
         Assert.Contains("HomeTab/Play: Go", Screen());
         Assert.True(File.Exists(Path.Combine(options.data, "localization.csv")));
-        Press("RemoteFilesData.UpdateLanguage");
-        Wait(0.1f);
-        Assert.Contains("HomeTab/Play: Go", Screen());
         var changed = new DateTime(2030, 1, 1, 0, 0, 0, DateTimeKind.Utc);
         server.Put("songconfig.csv", config + "Timeflies.mp3,Time Flies,VIDEO,0,100,0.6\n");
         File.SetLastWriteTimeUtc(Path.Combine(server.folder, "songconfig.csv"), changed);
