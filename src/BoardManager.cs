@@ -225,10 +225,7 @@ public class BoardManager : PopupUI {
 					CoreUser.instance.db.Child("LeaderBoards").Child(boardID).OrderByValue().StartAt(myScore).LimitToFirst(99999).GetValueAsync().ContinueWithOnMainThread(task => {
 
 						if (task.IsFaulted) {
-							// A failed read leaves no list, so the next visit to the tab tries again.
-							globalList = null;
-							isLoadingGlobal = false;
-							loading.SetActive (false);
+							GlobalLoadFailed ();
 						} else if (task.IsCompleted) {
 
 
@@ -266,9 +263,7 @@ public class BoardManager : PopupUI {
 									CoreUser.instance.db.Child("LeaderBoards").Child(boardID).OrderByValue().EndAt(myScore - 1).LimitToLast(limit * 2 - globalList.Count).GetValueAsync().ContinueWithOnMainThread(task2 => {
 
 										if (task2.IsFaulted) {
-											globalList = null;
-											isLoadingGlobal = false;
-											loading.SetActive (false);
+											GlobalLoadFailed ();
 										} else if (task2.IsCompleted) {
 
 											r += task2.Result.ChildrenCount;
@@ -309,9 +304,7 @@ public class BoardManager : PopupUI {
 								CoreUser.instance.db.Child("LeaderBoards").Child(boardID).OrderByValue().EndAt(myScore - 1).LimitToLast(limit).GetValueAsync().ContinueWithOnMainThread(task2 => {
 
 									if (task2.IsFaulted) {
-										globalList = null;
-										isLoadingGlobal = false;
-										loading.SetActive (false);
+										GlobalLoadFailed ();
 									} else if (task2.IsCompleted) {
 
 										r += task2.Result.ChildrenCount;
@@ -357,6 +350,16 @@ public class BoardManager : PopupUI {
 		}
 
 
+	}
+
+
+	/// <summary>
+	/// A failed read leaves no list, so the next visit to the global tab tries again.
+	/// </summary>
+	private void GlobalLoadFailed() {
+		globalList = null;
+		isLoadingGlobal = false;
+		loading.SetActive (false);
 	}
 
 

@@ -41,7 +41,6 @@ namespace UnityEngine
         /// <summary>Runs a builder without sending messages, then wakes what it made.</summary>
         public static void Build(Action builder)
         {
-            mainThread = Environment.CurrentManagedThreadId;
             int before = roots.Count;
             building++;
             try { builder(); } finally { building--; }
