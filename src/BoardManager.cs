@@ -138,7 +138,7 @@ public class BoardManager : PopupUI {
 	{
 		if (currentEntry >= boardItems.Count) {
 
-			GameObject obj = (GameObject) Instantiate (boardItem.gameObject);
+			GameObject obj = Instantiate (boardItem.gameObject);
 			boardItems.Add (obj.GetComponent<BoardItem> ());
 		}
 

@@ -458,7 +458,7 @@ public class CoreUser: MonoBehaviour
        // Negating CompareTo sorts high to low; List.Sort is not stable, so players with equal
        // scores may come out in any order.
        list.Sort((x,y)=> {
-            return (int)(-1 * x.scores[boardId].CompareTo(y.scores[boardId]));
+            return -1 * x.scores[boardId].CompareTo(y.scores[boardId]);
         }) ;
         for (int i = 0; i < list.Count; i++)
         {

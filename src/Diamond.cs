@@ -10,7 +10,7 @@ public class Diamond : MonoBehaviour
     void OnTriggerEnter(Collider col)
     {
         // Only an object named exactly "Ball" collects the diamond.
-        if (col.gameObject.gameObject.name == "Ball")
+        if (col.gameObject.name == "Ball")
         {
             TopBar.instance.UpdateDiamond(1);
             SoundManager.instance.PlayDiamond();

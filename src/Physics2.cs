@@ -182,7 +182,7 @@ public class Physics2 : MonoBehaviour {
         m.y = g;
         Physics.gravity = m;
 
-        bspeed.y = Mathf.Abs(jumpTime / 2 * Physics.gravity.y); ;
+        bspeed.y = Mathf.Abs(jumpTime / 2 * Physics.gravity.y);
         rb.velocity = bspeed;
         Spawner.s.savedMusicTime = SuperpoweredSDK.instance.GetPosition();
 

@@ -258,7 +258,7 @@ public class RemoteFilesData : MonoBehaviour
         }
         catch (Exception e)
         {
-            Util.ShowMessage(e.Message.ToString());
+            Util.ShowMessage(e.Message);
         }
     }
 
@@ -277,7 +277,7 @@ public class RemoteFilesData : MonoBehaviour
         }
         catch (Exception e)
         {
-            SceneFader.instance.SetError(e.Message.ToString());
+            SceneFader.instance.SetError(e.Message);
             loadedCurrentPath = false;
         }
     }

@@ -137,7 +137,7 @@ public class Spawner : MonoBehaviour, GameSubscriber
 		int index = 0;
 		Vector3 position = bl.obj.transform.position;
 		this.spawnCount++;
-		position.z = RemoteVariables.Block_Span * (float)this.spawnCount;
+		position.z = RemoteVariables.Block_Span * this.spawnCount;
 		// The first two tiles stay centred so the opening jumps are straight.
 		if (this.spawnCount <= 2)
 		{
@@ -180,7 +180,7 @@ public class Spawner : MonoBehaviour, GameSubscriber
 		{
 			// The endless-mode banner fires once, about Block_Total-2 beats before the song ends,
 			// which is roughly when that tile will be reached.
-			if (!this.showedEndlessModeText && SuperpoweredSDK.instance.GetPosition() > SuperpoweredSDK.instance.musicLength - this.time * (float)(RemoteVariables.Block_Total - 2))
+			if (!this.showedEndlessModeText && SuperpoweredSDK.instance.GetPosition() > SuperpoweredSDK.instance.musicLength - this.time * (RemoteVariables.Block_Total - 2))
 			{
 				bl.text.text = LocalizationManager.instance.GetLocalizedValue("ENDLESS_MODE");
 				showText = true;
@@ -220,7 +220,7 @@ public class Spawner : MonoBehaviour, GameSubscriber
 		{
 			// The diamond is a single object, so it is placed only when it is not already showing.
 			// Random.Range excludes the upper bound, so an upper bound of 1 or less never matches.
-			if (!showText && !this.diamond.activeSelf && UnityEngine.Random.Range(0, (int)((float)RemoteVariables.DiamondsRate * Ball.b.ph.timeScale)) == 1)
+			if (!showText && !this.diamond.activeSelf && UnityEngine.Random.Range(0, (int)(RemoteVariables.DiamondsRate * Ball.b.ph.timeScale)) == 1)
 			{
 				this.diamond.SetActive(true);
 				this.diamond.transform.SetParent(bl.obj.transform, false);

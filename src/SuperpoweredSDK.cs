@@ -194,7 +194,7 @@ public class SuperpoweredSDK : MonoBehaviour
         }else{
                 AudioClip clip = www.GetAudioClip ();
                 if (clip.loadState == AudioDataLoadState.Loaded) {
-                        audioSource.clip = (AudioClip)clip;
+                        audioSource.clip = clip;
                         isReady = true;
                 }else{
                         isReady = false;

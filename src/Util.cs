@@ -140,14 +140,14 @@ public class Util : MonoBehaviour {
         if (HomeManager.instance != null)
         {
 
-            GameObject obj = (GameObject)Instantiate(popup, HomeManager.instance.transform);
+            GameObject obj = Instantiate(popup, HomeManager.instance.transform);
             // Places the popup just after the top bar in the home hierarchy, offset by 2 there and
             // by 1 elsewhere.
             obj.transform.SetSiblingIndex(TopBar.instance.transform.GetSiblingIndex() + 2);
 
         } else if (!GameController.controller.game)
         {
-            GameObject obj = (GameObject)Instantiate(popup, TopBar.instance.transform.parent);
+            GameObject obj = Instantiate(popup, TopBar.instance.transform.parent);
             obj.transform.SetSiblingIndex(TopBar.instance.transform.GetSiblingIndex() + 1);
         }
     }
