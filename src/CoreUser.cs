@@ -337,8 +337,7 @@ public class CoreUser: MonoBehaviour
                             DataSnapshot snapshot = task.Result;
                             if (snapshot != null && snapshot.Value != null)
                             {
-                                UserEntry foundFriend;
-                                foundFriend = new UserEntry();
+                                UserEntry foundFriend = new UserEntry();
                                 foundFriend.fbId = snapshot.Key;
                                 foundFriend.auId = snapshot.Value.ToString();
                                 friendList.Add(foundFriend);

@@ -44,10 +44,9 @@ public class RemoteFilesData : MonoBehaviour
 
     public bool IsReady()
     {
-        var loadedVars = true;
         // Ready only once at least one song config has loaded and RemoteVariables reports loaded
         // as true.
-        return songList.Count > 0 && RemoteVariables.loaded == loadedVars;
+        return songList.Count > 0 && RemoteVariables.loaded;
     }
 
     /// <summary>

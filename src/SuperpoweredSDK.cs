@@ -68,12 +68,9 @@ public class SuperpoweredSDK : MonoBehaviour
     }
 
 	private float GetLength(string path){
-		float timer = 0;
 		// Native side reports milliseconds; dividing by 1000 gives seconds, so 183500 becomes
 		// 183.5.
-		timer = musicPlay.CallStatic<int>("onSuperpoweredGetLength",path);
-		timer = timer / 1000f;
-		return timer;
+		return musicPlay.CallStatic<int>("onSuperpoweredGetLength",path) / 1000f;
 	}
 
 	public void UpdateMusicLength()
@@ -89,9 +86,7 @@ public class SuperpoweredSDK : MonoBehaviour
 
 	public float GetPosition()
 	{
-		float position = 0;
-		position = musicPlay.CallStatic<float>("onSuperpoweredGetPosition") / 1000.0f;
-		return position;
+		return musicPlay.CallStatic<float>("onSuperpoweredGetPosition") / 1000.0f;
     }
 
 	public float GetVolume()
@@ -179,9 +174,7 @@ public class SuperpoweredSDK : MonoBehaviour
 	
 	public static string GetPersistentPath()
 	{
-	    string persistentPath = Application.persistentDataPath + "/";
-        persistentPath = Application.persistentDataPath + "/";
-        return persistentPath;
+	    return Application.persistentDataPath + "/";
     }
 
 	IEnumerator EditorLoadMusic (string path) {

@@ -52,8 +52,7 @@ public class ThemeList : MonoBehaviour
         // Sorting by x makes a list index equal to slot position, which every minButtonNum *
         // -bttnDistance calculation relies on.
         bttn.Sort((x, y) => x.transform.localPosition.x.CompareTo(y.transform.localPosition.x));
-        int bttnLenght = bttn.Count;
-        distance = new float[bttnLenght];
+        distance = new float[bttn.Count];
 
         // Spacing in anchored units drives panel targets; with 260 spacing, slot 3 is reached at
         // anchored x = -780.
@@ -138,7 +137,6 @@ public class ThemeList : MonoBehaviour
     {
         if (realDistance > 0)
         {
-            GameObject boxB = bttn[i].gameObject;
             // rate is 0 at the center and 1 one slot away; at rate 1 the scale is 1 - 1/3, about
             // 0.67.
             float rate = diff / realDistance;
@@ -148,7 +146,7 @@ public class ThemeList : MonoBehaviour
             scale.x = (1 - sizerate);
             scale.y = scale.x;
 
-            boxB.transform.localScale = scale;
+            bttn[i].transform.localScale = scale;
 
             bttn[i].SetColor(1 - rate);
         }

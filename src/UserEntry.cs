@@ -204,8 +204,7 @@ public class UserEntry
                 childUpdates[item.path] = PlayerPrefs.GetString(item.path);
             }
         }
-        string gdString = Facebook.Unity.Utilities.ToJson(childUpdates);
-        return gdString;
+        return Facebook.Unity.Utilities.ToJson(childUpdates);
     }
 
     public void RestoreGameData()

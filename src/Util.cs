@@ -65,11 +65,7 @@ public class Util : MonoBehaviour {
 
     public static string SongToBoardId(string songId)
     {
-        string boardId = string.Empty;
-
-        boardId = songId.Replace(".mp3", string.Empty);        
-
-        return boardId;
+        return songId.Replace(".mp3", string.Empty);
     }
 
     public static string BoardToSongId(string boardId)
@@ -91,10 +87,7 @@ public class Util : MonoBehaviour {
 
     public static string GetAppUrl()
     {
-        string res = string.Empty;
-        string s = "http://play.google.com/store/apps/details?id={0}";
-        res = s.Replace("{0}", Application.identifier);
-        return res;
+        return "http://play.google.com/store/apps/details?id={0}".Replace("{0}", Application.identifier);
     }
 
     /// <summary>
