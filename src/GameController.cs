@@ -13,9 +13,9 @@ public class GameController : MonoBehaviour {
 	public int score,stars;
 	public void callEvent(EventCall call)
 	{
-		foreach (GameSubscriber load in gameSubcribers)
+		foreach (GameSubscriber subscriber in gameSubcribers)
 		{
-			call(load); 
+			call(subscriber); 
 		}
 	}
 

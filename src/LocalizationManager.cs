@@ -90,15 +90,15 @@ public class LocalizationManager : MonoBehaviour {
             // GetUpperBound skips the last index, so the final row of the grid is never read, and
             // the same happens with the final column below.
             for(int i=0;i<grid.GetUpperBound(0);i++) {
-                string temp = grid[i,0].Trim();
-                if (temp != string.Empty)
+                string header = grid[i,0].Trim();
+                if (header != string.Empty)
                 {
-                    if (temp == id)
+                    if (header == id)
                     { 
                         rowIdx = i;
                     }
 
-                    supportedList.Add(temp);
+                    supportedList.Add(header);
                     supportedIdx.Add(i);
                 }
             }

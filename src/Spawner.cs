@@ -34,7 +34,7 @@ public class Spawner : MonoBehaviour, GameSubscriber
 			}
 			// Weighted lane table: the last nine entries are the outermost offset, so a random
 			// pick lands on the far edge most of the time.
-			this.xPositions2 = new float[]
+			this.xPositions = new float[]
 			{
 				0f,
 				1f,
@@ -129,7 +129,7 @@ public class Spawner : MonoBehaviour, GameSubscriber
 		{
 			gamePlay = GAME_PLAY.NORMAL;
 		}
-		float[] positions = this.xPositions2;
+		float[] positions = this.xPositions;
 		if (gamePlay != GAME_PLAY.NORMAL)
 		{
 			positions = this.xClonePositions;
@@ -848,7 +848,7 @@ public class Spawner : MonoBehaviour, GameSubscriber
 
 	private int changePoint;
 
-	private float[] xPositions2;
+	private float[] xPositions;
 
 	private float[] xClonePositions;
 

@@ -27,7 +27,7 @@ public class ThemeList : MonoBehaviour
     private float startDragTime;
     private float realDistance;
 
-    private float previewAnchored = -1;
+    private float previousAnchored = -1;
     private bool allowScroll = true;
 
     private void Awake()
@@ -114,7 +114,7 @@ public class ThemeList : MonoBehaviour
             }
 
             // Update UI
-            if (previewAnchored != panel.anchoredPosition.x || previewAnchored == -1)
+            if (previousAnchored != panel.anchoredPosition.x || previousAnchored == -1)
             {
                 SetAttributes(minButtonNum, distance[minButtonNum]);
 
@@ -128,7 +128,7 @@ public class ThemeList : MonoBehaviour
                     SetAttributes(minButtonNum + 1, distance[minButtonNum + 1]);
                 }
 
-                previewAnchored = panel.anchoredPosition.x;
+                previousAnchored = panel.anchoredPosition.x;
             }
         }
     }
