@@ -17,7 +17,7 @@ public class SuperpoweredSDK : MonoBehaviour
     private AndroidJavaClass musicPlay;
     private const float VOLUME = 1.0f;
     public float musicLength;
-    private float currVolume = 1.0f;
+    private float currVolume = VOLUME;
     private bool isReady;
     private Coroutine coroutine;
 
@@ -224,7 +224,7 @@ public class SuperpoweredSDK : MonoBehaviour
 		PlayMusic();
         float orignial = 0.0f;
         // Fades up to the volume that the music setting gives, as a song's start sets it.
-        float destination = Configuration.instance.MusicIsOn() ? 1f : 0f;
+        float destination = Configuration.instance.MusicIsOn() ? VOLUME : 0f;
 	    if (timer > 0.0f) {
 	        float t = 0.0f;
 	        float delta = Time.deltaTime / timer;
