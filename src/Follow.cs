@@ -32,9 +32,8 @@ public class Follow : MonoBehaviour
                 position.x += deltaX;
                 position.y = y;
                 deltaZ = aim.transform.position.z - transform.position.z;
-                // If bmp is an int, bmp / 2500 is integer division and is 0 below 2500; for
-                // example 2500 gives a factor of 1, so the camera closes the whole z gap every
-                // frame.
+                // bmp / 2500 is the share of the z gap closed each frame; for example 125 bmp
+                // closes 5% of it.
                 position.z += Spawner.s.bmp / 2500 * deltaZ;
 
                                     transform.position = position;
