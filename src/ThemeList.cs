@@ -214,14 +214,10 @@ public class ThemeList : MonoBehaviour
             {
                 SetSelectedItem(minButtonNum + 1, true);
             }
-            // The step's tween writes the panel after Update's snap each frame, so it leads until
-            // it ends, and the snap then holds the new item.
-            dragging = false;
         }
-        else
-        {
-            dragging = false;
-        }
+        // After a flick too: the step's tween writes the panel after Update's snap each frame, so
+        // it leads until it ends, and the snap then holds the new item.
+        dragging = false;
     }
 
     public void SetSelectedItem(int num, bool effect = false)
